@@ -138,7 +138,7 @@ public class ItemUICtl : MonoBehaviour {
 
     public static ItemUICtl Create(BackpackUICtl backPackCtl, ItemInfo itemInfo, ref List<ItemUICtl> itemList)
     {
-        ItemUICtl itemUICtl = Game.Instantiate(Game.UIObj("ItemUI"));
+        ItemUICtl itemUICtl = Game.Instantiate<ItemUICtl>(Game.UIObj("ItemUI"));
         itemUICtl.bindList = itemList;
         itemUICtl.index = itemList.Count;
         itemList.Add(itemUICtl);
@@ -154,7 +154,7 @@ public class ItemUICtl : MonoBehaviour {
 
     public static ItemUICtl Create(Transform parent, CharaCtl.EquipInfo equipInfo, ItemUIGroup group)
     {
-        ItemUICtl itemUICtl = Game.Instantiate(Game.UIObj("WeponUI"));
+        ItemUICtl itemUICtl = Game.Instantiate<ItemUICtl>(Game.UIObj("WeponUI"));
         itemUICtl.type = Type.Wepon;
         group.Add(itemUICtl);
         itemUICtl.icon = Game.Spt("Icon/Item@" + equipInfo.equipName);
@@ -165,7 +165,7 @@ public class ItemUICtl : MonoBehaviour {
 
     public static ItemUICtl Create(Transform parent, ItemInfo itemInfo, ItemUIGroup group)
     {
-        ItemUICtl itemUICtl = Game.Instantiate(Game.UIObj("MenuItemUI"));
+        ItemUICtl itemUICtl = Game.Instantiate<ItemUICtl>(Game.UIObj("MenuItemUI"));
         itemUICtl.type = Type.MenuItem;
         group.Add(itemUICtl);
         itemUICtl.itemInfo = itemInfo;

@@ -174,6 +174,7 @@ public class MenuPanel : PanelCtl
 
     public void Settings()
     {
+        KeyConfigPanelCtl.Create(this);
     }
 
     public void Chose(ItemBase itemBase)

@@ -580,10 +580,10 @@ namespace S.AI
 
             actionPool = new ObjectPool<ActionInfo>(actInfoList, "weight");
 
-            float weightSum = 0;
-            foreach (var item in mainActInfoList)
+            maxWeight = 0;
+            foreach (var item in actInfoList)
             {
-                weightSum += item.weight;
+                maxWeight += item.weight;
             }
 
             lastHpRate = chara.info.hpRate;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using S.Ctl;
 
 namespace S.AI
 {
@@ -596,7 +595,7 @@ namespace S.AI
                     shieldWasHitCdTimer.timer = 0;
                     chara.aniPlayer.speed = 1;
 
-                    List<Ctl.F> fList = F.GetFList(atkCtl.gameObject);
+                    List<F> fList = F.GetFList(atkCtl.gameObject);
                     if (fList != null)
                         for (int i = 0; i < fList.Count; i++)
                         {
@@ -703,13 +702,13 @@ namespace S.AI
             {
                 if (chara != null && chara.controler != null)
                 {
-                    if (chara.controler.KeyDown(KeyEnum.Atk1))//攻击
+                    if (chara.controler.KeyDown(KeyEnum.AttackA))//攻击
                     {
                         if (!ExecuteAction("攻击1") && !ExecuteAction("攻击2") && !ExecuteAction("攻击3"))
                             ExecuteAction("跳跃攻击", false, 8, true);
                     }
 
-                    if (chara.controler.KeyDown(KeyEnum.Atk2))//大攻击
+                    if (chara.controler.KeyDown(KeyEnum.AttackB))//大攻击
                     {
                         {
                             if (!ExecuteAction("盾破反击"))

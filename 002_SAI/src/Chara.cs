@@ -113,10 +113,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                     name: "盾后坠击",
                     weight: 1,
-                    actionTime: 0,
-                    spSpeed: 0,
-                    moveRate: 1,
-                    atk: 15,
+                    minHeight: 0,
+                    minDistance: 0,
+                    maxDistance: 1,
+                    enemyAngle: 15,
                     condition: new Condition(() =>
                     {
                         return base.chara.actionCancel && base.chara.CheckAniName("Charge");
@@ -168,10 +168,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "空中坠击升华",
                 weight: 1,
-                actionTime: 0.3f,
-                spSpeed: 0,
-                moveRate: 1,
-                atk: 15,
+                minHeight: 0.3f,
+                minDistance: 0,
+                maxDistance: 1,
+                enemyAngle: 15,
                 condition: new Condition(() =>
                 {
                     return this.shieldWasHitJumpAtk2 && this.shieldWasHit && base.chara.actionCancel &&
@@ -270,10 +270,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "空中坠击",
                 weight: 1,
-                actionTime: 0.3f,
-                spSpeed: 0,
-                moveRate: 1,
-                atk: 15,
+                minHeight: 0.3f,
+                minDistance: 0,
+                maxDistance: 1,
+                enemyAngle: 15,
                 condition: new Condition(() =>
                 {
                     return base.chara.actionCancel && !base.chara.CheckAniName("JumpAtk2");
@@ -369,10 +369,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "空中盾击",
                 weight: 1,
-                actionTime: 0.5f,
-                spSpeed: 0,
-                moveRate: 3f,
-                atk: 35,
+                minHeight: 0.5f,
+                minDistance: 0,
+                maxDistance: 3f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.actionCancel && !base.chara.CheckAniName("JumpShieldAtk");
@@ -445,10 +445,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "攻击1",
                 weight: 5,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 3f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 3f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.inBaseState || base.chara.actionCancel;
@@ -507,10 +507,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "攻击2",
                 weight: 5,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 3f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 3f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.actionCancel;
@@ -533,10 +533,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "攻击3",
                 weight: 5,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 3f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 3f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.actionCancel;
@@ -560,10 +560,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "攻击4",
                 weight: 5,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 5f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 5f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.actionCancel;
@@ -596,10 +596,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "破X空斩",
                 weight: 0.5f,
-                actionTime: 0,
-                spSpeed: 1,
-                moveRate: 5f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 1,
+                maxDistance: 5f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.inBaseState || (base.chara.CheckAniName("Atk6") && base.chara.actionCancel);
@@ -664,10 +664,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "影袭",
                 weight: 0,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 4f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 4f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.inBaseState || base.chara.actionCancel || base.chara.CheckAniName("Shield");
@@ -744,10 +744,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "流影刃",
                 weight: 0,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 4f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 4f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.inBaseState || base.chara.actionCancel || base.chara.CheckAniName("Shield");
@@ -803,10 +803,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "胧斩",
                 weight: 0,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 4f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 4f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.inBaseState || base.chara.actionCancel || base.chara.CheckAniName("Shield");
@@ -877,10 +877,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "霞斩",
                 weight: 0,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 4f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 4f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.inBaseState || base.chara.actionCancel || base.chara.CheckAniName("Shield");
@@ -932,10 +932,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "天魔脚",
                 weight: 0,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 4f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 4f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.actionCancel && !base.chara.CheckAniName("JumpAtk");
@@ -1060,10 +1060,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "突进斩",
                 weight: 1,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 4f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 4f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.inBaseState || ((base.chara.CheckAniName("Jump") || base.chara.CheckAniName("Atk4") || base.chara.CheckAniName("JumpAtk") ||
@@ -1129,10 +1129,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "抓取",
                 weight: 0,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 2,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 2,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return (base.chara.CheckAniName("Atk") || base.chara.CheckAniName("Atk2") || base.chara.CheckAniName("Atk5")) && base.chara.actionCancel ||
@@ -1245,10 +1245,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "上挑斩",
                 weight: 0,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 3,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 3,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.CheckAniName("Shield") || base.chara.actionCancel || base.chara.inBaseState;
@@ -1349,10 +1349,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "断刃斩",
                 weight: 0,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 3,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 3,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.CheckAniName("Shield") || base.chara.actionCancel || base.chara.inBaseState;
@@ -1459,10 +1459,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "裂地斩",
                 weight: 0,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 3,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 3,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.CheckAniName("Shield") || base.chara.actionCancel || base.chara.inBaseState;
@@ -1607,10 +1607,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "破空斩",
                 weight: 0,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 3,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 3,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.CheckAniName("Shield") || base.chara.actionCancel || base.chara.inBaseState;
@@ -1718,10 +1718,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "跳跃攻击",
                 weight: 1,
-                actionTime: 0.1f,
-                spSpeed: 0,
-                moveRate: 3,
-                atk: 35,
+                minHeight: 0.1f,
+                minDistance: 0,
+                maxDistance: 3,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return (base.chara.actionCancel && (base.chara.CheckAniName("Jump") ||
@@ -1746,10 +1746,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "上X挑斩",
                 weight: 1,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 3,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 3,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return !base.chara.CheckAniName("Charge") && (base.chara.actionCancel || base.chara.inBaseState) &&
@@ -1819,10 +1819,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "盾破反击",
                 weight: 1,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 1.5f,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 1.5f,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.inBaseState || base.chara.actionCancel;
@@ -1890,10 +1890,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "盾冲击",
                 weight: 1,
-                actionTime: 0f,
-                spSpeed: 0,
-                moveRate: 2,
-                atk: 35,
+                minHeight: 0f,
+                minDistance: 0,
+                maxDistance: 2,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return base.chara.ground && (base.chara.inBaseState || (base.chara.actionCancel && !base.chara.CheckAniName("ShieldBreak") && !base.chara.CheckAniName("HitAir")));
@@ -1965,10 +1965,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                  name: "跳跃",
                  weight: 1,
-                 actionTime: 0.1f,
-                 spSpeed: 0,
-                 moveRate: 3,
-                 atk: 35,
+                 minHeight: 0.1f,
+                 minDistance: 0,
+                 maxDistance: 3,
+                 enemyAngle: 35,
                  condition: new Condition(() =>
                  {
                      return (!base.chara.fLockState && base.chara.ground && !base.chara.CheckAniName("Jump") &&
@@ -2000,10 +2000,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "后跳斩",
                 weight: 1,
-                actionTime: 0.1f,
-                spSpeed: 0,
-                moveRate: 3,
-                atk: 35,
+                minHeight: 0.1f,
+                minDistance: 0,
+                maxDistance: 3,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return (base.chara.ground && base.chara.inBaseState) || base.chara.actionCancel;
@@ -2070,10 +2070,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "蓄力",
                 weight: 0,
-                actionTime: 0.1f,
-                spSpeed: 0,
-                moveRate: 3,
-                atk: 35,
+                minHeight: 0.1f,
+                minDistance: 0,
+                maxDistance: 3,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     return this.shieldWasHitSplitGrd && base.chara.ground && this.shieldWasHit &&
@@ -2118,10 +2118,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "盾防",
                 weight: 0.2f,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 2,
-                atk: 35,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 2,
+                enemyAngle: 35,
                 condition: new Condition(() =>
                 {
                     if (base.chara.info.shield > 0 && base.chara.ground)
@@ -2179,10 +2179,10 @@ namespace S.AI
             AddActionInfo(new ActionInfo(
                 name: "盾防解除",
                 weight: 1,
-                actionTime: 0,
-                spSpeed: 0,
-                moveRate: 1000,
-                atk: 180,
+                minHeight: 0,
+                minDistance: 0,
+                maxDistance: 1000,
+                enemyAngle: 180,
                 condition: new Condition(() =>
                 {
                     return base.chara.CheckAniName("Shield") && (this.toShiledTimer.canUse || base.chara.controler != null);

@@ -1,4 +1,3 @@
-using S.Ctl;
 
 namespace S.AI
 {

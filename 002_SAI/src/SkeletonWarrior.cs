@@ -1,7 +1,4 @@
-using S.Manager;
 using UnityEngine;
-using S.Skill;
-using S.Character;
 
 namespace S.AI
 {
@@ -33,11 +30,11 @@ namespace S.AI
         {
             AddActionInfo(new ActionInfo(
                 "攻击1",
-                required: 1,
-                compatibility: 0,
-                speed: 2,
-                range: 3.5f,
-                RxAngle: 35f,
+                weight: 1,
+                minHeight: 0,
+                minDistance: 2,
+                maxDistance: 3.5f,
+                enemyAngle: 35f,
                 condition: new(() => chara.inBaseState),
                 eventInfo: new(new GeneralEvent(e =>
                 {
@@ -62,11 +59,11 @@ namespace S.AI
 
             AddActionInfo(new ActionInfo(
                 "攻击3",
-                required: 1,
-                compatibility: 0,
-                speed: 0f,
-                range: 1.2f,
-                RxAngle: 15f,
+                weight: 1,
+                minHeight: 0,
+                minDistance: 0f,
+                maxDistance: 1.2f,
+                enemyAngle: 15f,
                 condition: new(() => chara.actionCancel && chara.CheckAniName("Atk2") || chara.inBaseState),
                 eventInfo: new(new GeneralEvent(e =>
                 {
@@ -82,11 +79,11 @@ namespace S.AI
 
             AddActionInfo(new ActionInfo(
                 "跳跃攻击",
-                required: 1,
-                compatibility: 0,
-                speed: 0f,
-                range: 3f,
-                RxAngle: 35f,
+                weight: 1,
+                minHeight: 0,
+                minDistance: 0f,
+                maxDistance: 3f,
+                enemyAngle: 35f,
                 condition: new(() => chara.actionCancel && chara.CheckAniName("Jump") && !chara.ground),
                 eventInfo: new(new GeneralEvent(e =>
                 {
@@ -104,11 +101,11 @@ namespace S.AI
 
             AddActionInfo(new ActionInfo(
                 "跳跃",
-                required: 1,
-                compatibility: 0,
-                speed: 1f,
-                range: 3f,
-                RxAngle: 35f,
+                weight: 1,
+                minHeight: 0,
+                minDistance: 1f,
+                maxDistance: 3f,
+                enemyAngle: 35f,
                 condition: new(() => !chara.fLockState && chara.ground && !chara.CheckAniName("Jump") && enemy != null && !enemy.ground && (chara.inBaseState || chara.actionCancel)),
                 eventInfo: new(new GeneralEvent(e =>
                 {

@@ -1,0 +1,197 @@
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 战斗面板：单机战斗，两支队伍、关卡根节点，创建玩家角色及其武器、装备、饰品与背包
+/// </summary>
+public class BattlePanelCtl : PanelCtl
+{
+    /// <summary>The battle now open.</summary>
+    public static BattlePanelCtl lastBattlePanel;
+    /// <summary>Difficulty factor of the AIs.</summary>
+    public static float difficultyLevelRate = 1;
+
+    public Text hintLabel;
+
+    public TeamManagerCtl team1;
+    public TeamManagerCtl team2;
+    /// <summary>The level root and the node the battle takes place in.</summary>
+    public SceneCtl sceneCtl;
+    public MapNodeCtl mapNodeCtl;
+
+    /// <summary>The player's chara; it wears its kit in the first frame, after its AI has set its base stats.</summary>
+    CharaCtl playerChara;
+    bool kitWorn;
+
+    public static BattlePanelCtl Create()
+    {
+        return Create<BattlePanelCtl>();
+    }
+
+    public override void OnAwake()
+    {
+        lastBattlePanel = this;
+        GameManager.mode = GameManager.Mode.Standalone;
+        GameManager.gameState = GameManager.GameState.Battle;
+
+        sceneCtl = SceneCtl.Create("BattleScene");
+        mapNodeCtl = MapNodeCtl.Create("MapNode", sceneCtl.transform);
+        team1 = new TeamManagerCtl(1);
+        team2 = new TeamManagerCtl(2);
+
+        CreatePlayer();
+        RenewHint();
+    }
+
+    /// <summary>Shows player 1's Menu and Backpack keys.</summary>
+    void RenewHint()
+    {
+        LanguageInfo uiInfo = GameManager.languagePack.uiInfo;
+        hintLabel.text = uiInfo.Get("MenuKey") + ": " + GameManager.player1Ctl.GetKeyCode(KeyEnum.Menu)
+            + "  " + uiInfo.Get("BackpackKey") + ": " + GameManager.player1Ctl.GetKeyCode(KeyEnum.Backpack);
+    }
+
+    public TeamManagerCtl Team(int team)
+    {
+        return team == 1 ? team1 : team2;
+    }
+
+    /// <summary>The player's chara on team 1, driven by player1Ctl, with its HUD, backpack and starting kit.</summary>
+    void CreatePlayer()
+    {
+        CharaCtl chara = team1.CreateChara(Vector3.zero, "Chara", false);
+        chara.controler = GameManager.player1Ctl;
+        chara.info.name = GameManager.languagePack.charaInfo.Get("Chara");
+
+        UIBindCtl hud = Game.Instantiate<UIBindCtl>(Game.UIObj("PlayerHUD"));
+        hud.transform.SetParent(transform, false);
+        hud.bind = chara.shapeCollider;
+        chara.uiBindCtl = hud;
+
+        BackpackUICtl backpackCtl = BackpackUICtl.Create(chara);
+        backpackCtl.transform.SetParent(hud.transform, false);
+        chara.backpackCtl = backpackCtl;
+
+        foreach (ItemInfo itemInfo in LoadStartKit())
+        {
+            switch (itemInfo.itemBase.kind)
+            {
+                case ItemBase.Kind.Wepon:
+                    CharaCtl.EquipInfo wepon = new CharaCtl.EquipInfo(itemInfo.itemBase);
+                    chara.weponList.Add(wepon);
+                    ItemUICtl.Create(hud.weponRoot, wepon, hud.weponGroup);
+                    break;
+                case ItemBase.Kind.Equip:
+                    chara.equipList.Add(new CharaCtl.EquipInfo(itemInfo.itemBase));
+                    break;
+                case ItemBase.Kind.Ornament:
+                    chara.ornamentList.Add(new CharaCtl.EquipInfo(itemInfo.itemBase));
+                    break;
+                default:
+                    ItemUICtl.Create(backpackCtl, itemInfo, ref backpackCtl.itemList).RenewNum();
+                    break;
+            }
+        }
+
+        playerChara = chara;
+        GameManager.myChara = chara;
+        GameManager.instance.cameraLockCtl.AddBind(chara.transform);
+    }
+
+    /// <summary>Resources/Item/StartKit.txt: one item a line, "name [count]" (weapons in slot order).</summary>
+    static List<ItemInfo> LoadStartKit()
+    {
+        List<ItemInfo> kit = new List<ItemInfo>();
+        TextAsset textAsset = Resources.Load<TextAsset>("Item/StartKit");
+        if (textAsset == null)
+        {
+            Debug.LogError("no starting kit Item/StartKit");
+            return kit;
+        }
+        foreach (string rawLine in textAsset.text.Split('\n'))
+        {
+            string line = rawLine.Trim();
+            if (line == string.Empty || line.StartsWith("#")) continue;
+            string[] cells = line.Split(new[] { ' ', '\t' }, System.StringSplitOptions.RemoveEmptyEntries);
+            int count = 1;
+            if (cells.Length > 1 && !int.TryParse(cells[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out count))
+            {
+                Debug.LogError("starting kit: bad count: " + line);
+                continue;
+            }
+            ItemBase itemBase = ItemBase.Get(cells[0]);
+            if (itemBase != null)
+            {
+                kit.Add(new ItemInfo(itemBase, count));
+            }
+        }
+        return kit;
+    }
+
+    /// <summary>Wears weapon 0, the equipment and the ornaments; a fresh chara starts with full bars.</summary>
+    void WearKit(CharaCtl chara)
+    {
+        foreach (CharaCtl.EquipInfo equipInfo in chara.equipList)
+        {
+            equipInfo.Wear(chara);
+        }
+        foreach (CharaCtl.EquipInfo equipInfo in chara.ornamentList)
+        {
+            equipInfo.Wear(chara);
+        }
+        if (chara.weponList.Count > 0)
+        {
+            CharaCtl.EquipInfo wepon = chara.weponList[0];
+            chara.lastWepon = wepon;
+            wepon.Wear(chara);
+            chara.modelPrefix = wepon.modelPrefix;
+            chara.aniPlayer.SetDefault(wepon.modelPrefix + "Idle");
+            chara.uiBindCtl.SwapWeponUI(0, wepon);
+            chara.WearEquipRecall(wepon);
+        }
+        chara.info.hp = chara.info.maxHp;
+        chara.info.shield = chara.info.maxShield;
+    }
+
+    void Update()
+    {
+        if (!kitWorn && playerChara != null)
+        {
+            kitWorn = true;
+            WearKit(playerChara);
+        }
+        if (!lockState)
+        {
+            RenewHint();
+        }
+    }
+
+    /// <summary>Ends the battle: destroys the charas of both teams, the level and this panel.</summary>
+    public void CallDestroy()
+    {
+        team1.Clear();
+        team2.Clear();
+        if (sceneCtl != null)
+        {
+            Destroy(sceneCtl.gameObject);
+        }
+        MapNodeCtl.DestroyPubObjs();
+        GameManager.instance.cameraLockCtl.bindList.Clear();
+        if (lastBattlePanel == this)
+        {
+            lastBattlePanel = null;
+        }
+        Destroy(gameObject);
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (lastBattlePanel == this)
+        {
+            lastBattlePanel = null;
+        }
+    }
+}

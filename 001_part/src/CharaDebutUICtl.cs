@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 角色登场横幅：显示角色名约2秒（真实时间），然后onDone并销毁
+/// </summary>
+public class CharaDebutUICtl : MonoBehaviour
+{
+    public Text nameLabel;
+    /// <summary>How long the banner shows, in real seconds.</summary>
+    const float showTime = 2;
+
+    EventInfo onDone;
+    float timer;
+
+    public static CharaDebutUICtl Create(CharaCtl chara, EventInfo onDone)
+    {
+        CharaDebutUICtl debutCtl = Game.Instantiate<CharaDebutUICtl>(Game.UIObj("CharaDebutUICtl"));
+        string name = chara.info.name;
+        if (GameManager.languagePack != null)
+        {
+            name = GameManager.languagePack.charaInfo.Get(name);
+        }
+        debutCtl.nameLabel.text = name;
+        debutCtl.onDone = onDone;
+        return debutCtl;
+    }
+
+    void Update()
+    {
+        if (timer >= showTime) return;
+        timer += Game.RealDeltaTime();
+        if (timer >= showTime)
+        {
+            if (onDone != null)
+            {
+                onDone.Invoke();
+            }
+            Destroy(gameObject);
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 选择按键面板：等待下一个按下的键，交给onChosen后关闭
+/// </summary>
+public class KeyChosePanelCtl : PanelCtl
+{
+    public Text hintLabel;
+
+    EventInfo onChosen;
+
+    static readonly KeyCode[] keyCodes = Enum.GetValues(typeof(KeyCode)).Cast<KeyCode>().Where(k => k != KeyCode.None).Distinct().ToArray();
+
+    public override void OnAwake()
+    {
+        hintLabel.text = GameManager.languagePack.uiInfo.Get("PressKey");
+    }
+
+    /// <summary>Opens over the panel on top (locking it); onChosen gets the key as invoke param 0.</summary>
+    public static KeyChosePanelCtl Create(EventInfo onChosen)
+    {
+        KeyChosePanelCtl panel = Create<KeyChosePanelCtl>(TopPanel());
+        panel.onChosen = onChosen;
+        return panel;
+    }
+
+    void Update()
+    {
+        if (lockState) return;
+        foreach (KeyCode keyCode in keyCodes)
+        {
+            if (Input.GetKeyDown(keyCode))
+            {
+                if (onChosen != null)
+                {
+                    onChosen.Invoke(keyCode);
+                }
+                Return();
+                return;
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// 语言包的一节（keyInfo、uiInfo、charaInfo）
+/// </summary>
+public class LanguageInfo
+{
+    public Dictionary<string, KVInfo> kvInfoDic = new Dictionary<string, KVInfo>();
+
+    public void Add(string key, string value)
+    {
+        kvInfoDic[key] = new KVInfo(key, value);
+    }
+
+    /// <summary>The text of key, or the key itself when the pack has none.</summary>
+    public string Get(string key)
+    {
+        KVInfo kvInfo;
+        return kvInfoDic.TryGetValue(key, out kvInfo) ? kvInfo.value : key;
+    }
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/// <summary>
+/// 地图面板：存活时为lastMapPanelCtl
+/// </summary>
+public class MapPanelCtl : PanelCtl
+{
+    public static MapPanelCtl lastMapPanelCtl;
+
+    public override void OnAwake()
+    {
+        lastMapPanelCtl = this;
+    }
+
+    /// <summary>Closes the map.</summary>
+    public void CallDestroy()
+    {
+        if (lastMapPanelCtl == this)
+        {
+            lastMapPanelCtl = null;
+        }
+        Destroy(gameObject);
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (lastMapPanelCtl == this)
+        {
+            lastMapPanelCtl = null;
+        }
+    }
+}

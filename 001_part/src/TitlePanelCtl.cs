@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 标题面板：开始游戏按钮打开单机战斗
+/// </summary>
+public class TitlePanelCtl : PanelCtl
+{
+    public Text titleLabel;
+    public Text startBtnLabel;
+
+    public override void OnAwake()
+    {
+        titleLabel.text = GameManager.languagePack.uiInfo.Get("Title");
+        startBtnLabel.text = GameManager.languagePack.uiInfo.Get("StartBtn");
+    }
+
+    public static TitlePanelCtl Create()
+    {
+        GameManager.gameState = GameManager.GameState.Title;
+        return Create<TitlePanelCtl>();
+    }
+
+    /// <summary>Button: starts a standalone battle and closes the title.</summary>
+    public void StartGame()
+    {
+        BattlePanelCtl.Create();
+        Return();
+    }
+}

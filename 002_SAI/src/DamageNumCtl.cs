@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// 伤害数字：显示1秒（世界时间）后消失
+/// </summary>
+public class DamageNumCtl : MonoBehaviour
+{
+    public float value;
+    /// <summary>
+    /// 数字类型（0 受到伤害，1 其他伤害）
+    /// </summary>
+    public float type;
+    public string text = "";
+    public float lifeTime = 1f;
+
+    private const float riseSpeed = 0.6f;
+
+    public static DamageNumCtl Create(Vector3 position, float value, float type, string text)
+    {
+        GameObject obj = new GameObject("DamageNum");
+        obj.transform.position = position;
+        if (GameManager.objRoot != null)
+        {
+            obj.transform.SetParent(GameManager.objRoot, true);
+        }
+        DamageNumCtl ctl = obj.AddComponent<DamageNumCtl>();
+        ctl.value = value;
+        ctl.type = type;
+        ctl.text = text ?? "";
+        return ctl;
+    }
+
+    private void Update()
+    {
+        float dt = Game.WorldDeltaTime();
+        transform.position += Vector3.up * riseSpeed * dt;
+        lifeTime -= dt;
+        if (lifeTime <= 0)
+        {
+            Destroy(gameObject);
+        }
+    }
+}

@@ -1,0 +1,32 @@
+// The plain stand-in for the game's network side: no job opens a network game. Only what
+// MenuPanel.BackToTitle calls.
+using UnityEngine;
+
+/// <summary>
+/// 局域网房间查找（替身）：存活时为instance
+/// </summary>
+public class BroadcastFind : MonoBehaviour
+{
+    public static BroadcastFind instance;
+    /// <summary>This peer has opened a room.</summary>
+    public static bool hasCreateRoom;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    /// <summary>Stops looking for rooms.</summary>
+    public void ToClose()
+    {
+        Destroy(gameObject);
+    }
+
+    void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+// The plain stand-in for the game's network side: no job opens a network game. Only what
+// MenuPanel.BackToTitle calls.
+
+/// <summary>
+/// 网络主机（替身）：接受客户端的一端
+/// </summary>
+public class NetServer
+{
+    /// <summary>Invoked (param: this server) when the server stops.</summary>
+    public EventInfo disconnectedEvent;
+
+    public bool listening { get; private set; }
+
+    /// <summary>Stops the server.</summary>
+    public void Close()
+    {
+        if (!listening) return;
+        listening = false;
+        if (disconnectedEvent != null)
+        {
+            disconnectedEvent.Invoke(this);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+// The plain stand-in for the game's network side: no job opens a network game. Only what
+// MenuPanel.BackToTitle calls.
+
+/// <summary>
+/// 局域网UDP通信（替身）
+/// </summary>
+public class UdpCommunicator
+{
+    public bool open { get; private set; }
+
+    /// <summary>Stops the LAN communication.</summary>
+    public void Close()
+    {
+        open = false;
+    }
+}
