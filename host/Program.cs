@@ -148,6 +148,16 @@ static class Program
         return v.ToString("0.##", inv);
     }
 
+    // An item icon: its item, * when chosen, its count, its scale when not 1, its position.
+    static string Icon(ItemUICtl i)
+    {
+        Vector2 p = i.rectTrs.anchoredPosition;
+        float scale = i.transform.localScale.x;
+        return i.icon.name.Substring(i.icon.name.IndexOf('@') + 1) + (i.group != null && i.group.index == i.index ? "*" : "") +
+            (i.numObj.activeSelf ? " x" + i.text.text : "") + (Math.Abs(scale - 1) > 0.01f ? " " + F(scale) + "x" : "") +
+            (" (" + F(p.x) + ", " + F(p.y) + ")").Replace("-0,", "0,").Replace("-0)", "0)");
+    }
+
     static void Show()
     {
         foreach (PanelCtl panel in UnityEngine.Object.FindObjectsOfType<PanelCtl>())
@@ -157,6 +167,10 @@ static class Program
             {
                 string shown = Regex.Replace(text.text ?? "", "<[^>]+>", "");
                 if (shown != "") Console.WriteLine("  " + Path(text.transform, panel.transform) + ": " + shown);
+            }
+            foreach (IGrouping<string, ItemUICtl> icons in panel.GetComponentsInChildren<ItemUICtl>().GroupBy(i => Path(i.transform.parent, panel.transform)))
+            {
+                Console.WriteLine("  " + icons.Key + " icons: " + string.Join("  ", icons.Select(Icon)));
             }
         }
         foreach (CharaCtl c in CharaCtl.charaList)

@@ -32,7 +32,7 @@ public class BackpackUICtl : MonoBehaviour
 
     void Update()
     {
-        if (chara == null || chara.controler == null || chara.actionLock) return;
+        if (chara.actionLock) return;
         if (chara.controler.KeyDownOnce(KeyEnum.Backpack))
         {
             SetZoom(!zoomState);

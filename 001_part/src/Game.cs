@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -13,7 +12,6 @@ public static class Game
     /// <summary>The folder of the save stores (PSM); tests point it elsewhere.</summary>
     public static string saveFolder = Path.Combine(Application.persistentDataPath, "Save");
 
-    static Dictionary<string, SaveStore> storeDic = new Dictionary<string, SaveStore>();
     static AudioSource bgmSource;
     static float bgmFadeTime;
 
@@ -56,17 +54,10 @@ public static class Game
         return Time.deltaTime * worldTimeScale;
     }
 
-    /// <summary>The persistent store of that name (a file in saveFolder).</summary>
+    /// <summary>The persistent store of that name, as its file in saveFolder holds it now.</summary>
     public static SaveStore PSM(string store)
     {
-        string path = Path.Combine(saveFolder, store + ".json");
-        SaveStore saveStore;
-        if (!storeDic.TryGetValue(path, out saveStore))
-        {
-            saveStore = new SaveStore(store);
-            storeDic.Add(path, saveStore);
-        }
-        return saveStore;
+        return new SaveStore(store);
     }
 
     /// <summary>Plays Resources/Sound/name once at pos; the sound object lives as long as the clip.</summary>

@@ -99,10 +99,10 @@ public class ItemBase
         return float.Parse(cell.Trim(), CultureInfo.InvariantCulture);
     }
 
-    /// <summary>The description shown in the menu: name, text, stats, and whether chara has it on.</summary>
+    /// <summary>The description shown in the menu: name, text and stats.</summary>
     public string CallDescription(CharaCtl chara)
     {
-        LanguageInfo uiInfo = GameManager.languagePack != null ? GameManager.languagePack.uiInfo : new LanguageInfo();
+        LanguageInfo uiInfo = GameManager.languagePack.uiInfo;
         StringBuilder builder = new StringBuilder();
         builder.Append("<color=#40a0ff>").Append(name).Append("</color>");
         if (kind == Kind.Wepon)
@@ -116,10 +116,6 @@ public class ItemBase
         AppendStat(builder, uiInfo.Get("StatMaxShield"), maxShield, false);
         AppendStat(builder, uiInfo.Get("StatAtkSpeed"), atkSpeed, true);
         AppendStat(builder, uiInfo.Get("StatMovSpeed"), movSpeed, false);
-        if (chara != null && kind == Kind.Wepon && chara.lastWepon != null && chara.lastWepon.itemBase == this)
-        {
-            builder.Append('\n').Append(uiInfo.Get("InHand"));
-        }
         return builder.ToString();
     }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,7 +11,7 @@ public class KeyChosePanelCtl : PanelCtl
 
     EventInfo onChosen;
 
-    static readonly KeyCode[] keyCodes = Enum.GetValues(typeof(KeyCode)).Cast<KeyCode>().Where(k => k != KeyCode.None).Distinct().ToArray();
+    static readonly KeyCode[] keyCodes = (KeyCode[])Enum.GetValues(typeof(KeyCode));
 
     public override void OnAwake()
     {
@@ -34,10 +33,7 @@ public class KeyChosePanelCtl : PanelCtl
         {
             if (Input.GetKeyDown(keyCode))
             {
-                if (onChosen != null)
-                {
-                    onChosen.Invoke(keyCode);
-                }
+                onChosen.Invoke(keyCode);
                 Return();
                 return;
             }

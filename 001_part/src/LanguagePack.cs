@@ -16,12 +16,6 @@ public class LanguagePack
     public static LanguagePack Load(string language)
     {
         LanguagePack pack = new LanguagePack();
-        TextAsset textAsset = Resources.Load<TextAsset>("Language/" + language);
-        if (textAsset == null)
-        {
-            Debug.LogError("no language pack Language/" + language);
-            return pack;
-        }
         Dictionary<string, LanguageInfo> sectionDic = new Dictionary<string, LanguageInfo>
         {
             { "keyInfo", pack.keyInfo },
@@ -29,26 +23,17 @@ public class LanguagePack
             { "charaInfo", pack.charaInfo },
         };
         LanguageInfo section = null;
-        foreach (string rawLine in textAsset.text.Split('\n'))
+        foreach (string rawLine in Resources.Load<TextAsset>("Language/" + language).text.Split('\n'))
         {
             string line = rawLine.Trim();
             if (line == string.Empty || line.StartsWith("#")) continue;
-            if (line.StartsWith("[") && line.EndsWith("]"))
+            if (line.StartsWith("["))
             {
-                string sectionName = line.Substring(1, line.Length - 2);
-                if (!sectionDic.TryGetValue(sectionName, out section))
-                {
-                    Debug.LogWarning("language pack " + language + ": unknown section " + sectionName);
-                }
+                section = sectionDic[line.Trim('[', ']')];
                 continue;
             }
             int eq = line.IndexOf('=');
-            if (eq <= 0 || section == null)
-            {
-                Debug.LogWarning("language pack " + language + ": line skipped: " + line);
-                continue;
-            }
-            section.Add(line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim().Replace("\\n", "\n"));
+            section.Add(line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim());
         }
         return pack;
     }

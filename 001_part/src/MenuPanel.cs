@@ -40,6 +40,7 @@ public class MenuPanel : PanelCtl
     {
         RenewInfo();
         group.widthCount = 6;
+        group.delta = new Vector2(64, -64);
         GameManager.myChara.actionLock = true;
     }
 
@@ -100,6 +101,7 @@ public class MenuPanel : PanelCtl
     public void SwapToOrnament()
     {
         group.Clear();
+        type = Type.Ornament;
         foreach (CharaCtl.EquipInfo equipInfo in GameManager.myChara.ornamentList)
         {
             ItemUICtl itemUICtl = ItemUICtl.Create(itemRoot, new ItemInfo(equipInfo.itemBase, 1), group);
@@ -112,13 +114,12 @@ public class MenuPanel : PanelCtl
         {
             desLabel.text = string.Empty;
         }
-
-        type = Type.Ornament;
     }
 
     public void SwapToEquip()
     {
         group.Clear();
+        type = Type.Equip;
         foreach (CharaCtl.EquipInfo equipInfo in GameManager.myChara.equipList)
         {
             ItemUICtl itemUICtl = ItemUICtl.Create(itemRoot, new ItemInfo(equipInfo.itemBase, 1), group);
@@ -131,8 +132,6 @@ public class MenuPanel : PanelCtl
         {
             desLabel.text = string.Empty;
         }
-
-        type = Type.Equip;
     }
     public void SwapToWepon()
     {
@@ -156,6 +155,7 @@ public class MenuPanel : PanelCtl
     public void SwapToItems()
     {
         group.Clear();
+        type = Type.Item;
         foreach(ItemUICtl itemUI in GameManager.myChara.backpackCtl.itemList)
         {
             ItemUICtl itemUICtl = ItemUICtl.Create(itemRoot, itemUI.itemInfo, group);
@@ -168,8 +168,6 @@ public class MenuPanel : PanelCtl
         {
             desLabel.text = string.Empty;
         }
-
-        type = Type.Item;
     }
 
     public void Settings()

@@ -29,15 +29,7 @@ public class PlayerCtl
     {
         foreach (KeyConfigPanelCtl.KeyInfo keyInfo in keyList)
         {
-            KeyEnum keyEnum;
-            if (KeySetting.nameEnumDic.TryGetValue(keyInfo.keyName, out keyEnum))
-            {
-                SetKey(keyEnum, (KeyCode)keyInfo.keyCode);
-            }
-            else
-            {
-                Debug.LogWarning("unknown key name " + keyInfo.keyName);
-            }
+            SetKey(KeySetting.nameEnumDic[keyInfo.keyName], (KeyCode)keyInfo.keyCode);
         }
     }
 

@@ -30,7 +30,6 @@ public class UIBindCtl : MonoBehaviour
     /// <summary>Lights the weapon slot index and shows that weapon's icon in it.</summary>
     public void SwapWeponUI(int index, CharaCtl.EquipInfo equipInfo)
     {
-        if (index < 0 || index >= weponGroup.itemList.Count) return;
         weponGroup.index = index;
         weponGroup.SwapIcon(index, Game.Spt("Icon/Item@" + equipInfo.equipName));
     }

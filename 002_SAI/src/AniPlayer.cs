@@ -51,8 +51,6 @@ public class AniPlayer
         public float time;
         //标记不在片段中：片段结束时触发
         public bool atEnd;
-        //无名事件：下一次更新时触发
-        public bool immediate;
     }
 
     private static readonly Dictionary<string, Dictionary<string, Clip>> modelDic = new Dictionary<string, Dictionary<string, Clip>>();
@@ -196,17 +194,13 @@ public class AniPlayer
     }
 
     /// <summary>
-    /// 在当前片段的标记（事件名）处触发事件；无名事件立即触发
+    /// 在当前片段的标记（事件名）处触发事件；无名或片段中没有的标记在片段结束时触发
     /// </summary>
     public void AddEvent(EventInfo eventInfo)
     {
         PendingEvent pending = new PendingEvent();
         pending.eventInfo = eventInfo;
-        if (string.IsNullOrEmpty(eventInfo.name))
-        {
-            pending.immediate = true;
-        }
-        else if (clip == null || !clip.TryGetTag(eventInfo.name, out pending.time))
+        if (clip == null || !clip.TryGetTag(eventInfo.name, out pending.time))
         {
             pending.atEnd = true;
         }
@@ -348,14 +342,6 @@ public class AniPlayer
             startEndEvent = null;
             startEvent.Invoke();
         }
-        int id = playId;
-        foreach (PendingEvent pending in events.Where(e => e.immediate).ToList())
-        {
-            if (!Fire(pending, id))
-            {
-                return;
-            }
-        }
         if (sleepTimer > 0)
         {
             sleepTimer -= dt;
@@ -489,7 +475,7 @@ public class AniPlayer
         {
             chara.actionCancel = true;
         }
-        List<PendingEvent> due = events.Where(e => !e.immediate && !e.atEnd && e.time >= from && e.time <= to)
+        List<PendingEvent> due = events.Where(e => !e.atEnd && e.time >= from && e.time <= to)
             .OrderBy(e => e.time).ToList();
         foreach (PendingEvent pending in due)
         {

@@ -21,7 +21,7 @@ public class ArrowCtl : MonoBehaviour
 
     //未受力也无重力的箭矢沿朝向直飞的速度
     private const float straightSpeed = 3f;
-    private const float gravityValue = 9.81f;
+    private const float gravityValue = 15f;
     private static readonly Vector3 boxSize = new Vector3(0.4f, 0.2f, 0.4f);
 
     private CharaCtl owner;
@@ -81,9 +81,18 @@ public class ArrowCtl : MonoBehaviour
 
     private void Start()
     {
-        //没有外力推动也不下落的箭矢沿朝向平飞
         List<F> fList = F.GetFList(gameObject);
-        if (!gravity && (fList == null || fList.Count == 0))
+        //抛射物以受到的力为初速度，飞行中只受重力
+        if (gravity)
+        {
+            foreach (F item in fList)
+            {
+                velocity += item.f;
+            }
+            F.RemoveAllF(transform);
+        }
+        //没有外力推动也不下落的箭矢沿朝向平飞
+        else if (fList.Count == 0)
         {
             velocity = Vector3.right * faceRate * straightSpeed;
         }

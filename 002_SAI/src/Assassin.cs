@@ -451,7 +451,7 @@ namespace S.AI
                             {
                                 chara.hitState = false;
                                 chara.CreateNewF(new Vector3(0, 6.5f, 0), 0.9f, false, true);
-                                if (aiControl) chara.aimMove.Aim(enemy.transform.localPosition.SetY(0), true, true);
+                                if (aiControl && enemy != null) chara.aimMove.Aim(enemy.transform.localPosition.SetY(0), true, true);
                                 Game.PlaySound("JumpUp", "wav", chara.transform.position, 0.1f + -0.0f, 0.6f);
                             }), "beginJump"));
 

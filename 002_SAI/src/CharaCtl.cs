@@ -180,6 +180,10 @@ public class CharaCtl : MonoBehaviour
     public BackpackUICtl backpackCtl;
 
     public BoxCollider shapeCollider;
+    /// <summary>
+    /// 攻击碰撞区域（预制体中设置时代替身前的区域）
+    /// </summary>
+    public BoxCollider atkCollider;
     public Collider rigidCollider;
     public Rigidbody rigidbody;
     /// <summary>
@@ -474,13 +478,18 @@ public class CharaCtl : MonoBehaviour
         //击飞时停在落地前的姿势
         bool holdAir = CheckAniName("HitAir") && !ground && aniPlayer.ReachedTag("grd");
         aniPlayer.Update(holdAir ? 0 : dt);
-        if (controler != null && (ai == null || !ai.aiControl))
-        {
-            UpdatePlayerMove(dt);
-        }
         aimMove.Update(dt);
         summonlist.RemoveAll(c => c == null || !c.isLiving);
         buffList.RemoveAll(b => b == null);
+    }
+
+    //玩家的行走在AI按键（出招、举盾）之后
+    private void LateUpdate()
+    {
+        if (!dead && living && controler != null && (ai == null || !ai.aiControl))
+        {
+            UpdatePlayerMove(Game.WorldDeltaTime());
+        }
     }
 
     private void UpdateTimers(float dt)
@@ -490,8 +499,10 @@ public class CharaCtl : MonoBehaviour
             hitTimer -= dt;
             if (hitTimer <= 0)
             {
+                //硬直结束，可以出招取消受击动画
                 hitTimer = 0;
                 hitFlag = false;
+                actionCancel = true;
             }
         }
         else if (hitFlag && !CheckAniName("Hit") && !CheckAniName("HitAir"))
@@ -561,7 +572,7 @@ public class CharaCtl : MonoBehaviour
         {
             return;
         }
-        Vector3 bias = GetDirectionBias(true);
+        Vector3 bias = GetDirectionBias(false);
         if (bias != Vector3.zero)
         {
             aimMove.move = false;
@@ -670,8 +681,12 @@ public class CharaCtl : MonoBehaviour
     /// </summary>
     internal Bounds GetFrontAtkBounds()
     {
+        if (atkCollider != null)
+        {
+            return atkCollider.bounds;
+        }
         Bounds body = GetShapeBounds();
-        float reach = Mathf.Max(0.8f, body.size.x * 1.5f);
+        float reach = Mathf.Max(1.3f, body.size.x * 1.5f);
         float height = body.size.y * 1.5f;
         Vector3 center = body.center;
         center.x += faceRate * (body.extents.x + reach * 0.5f - 0.1f);
@@ -767,9 +782,9 @@ public class CharaCtl : MonoBehaviour
     #region 输入
 
     /// <summary>
-    /// 方向键的偏向（右-左，0，上-下）
+    /// 方向键的单位偏向（右-左，0，上-下）；horizontal为真时只取左右（招式的方向，下键还用于举盾）
     /// </summary>
-    public Vector3 GetDirectionBias(bool normalized)
+    public Vector3 GetDirectionBias(bool horizontal)
     {
         if (controler == null || actionLock)
         {
@@ -778,8 +793,8 @@ public class CharaCtl : MonoBehaviour
         Vector3 bias = new Vector3(
             (controler.Key(KeyEnum.Right) ? 1 : 0) - (controler.Key(KeyEnum.Left) ? 1 : 0),
             0,
-            (controler.Key(KeyEnum.Up) ? 1 : 0) - (controler.Key(KeyEnum.Down) ? 1 : 0));
-        return normalized ? bias.normalized : bias;
+            horizontal ? 0 : (controler.Key(KeyEnum.Up) ? 1 : 0) - (controler.Key(KeyEnum.Down) ? 1 : 0));
+        return bias.normalized;
     }
 
     /// <summary>

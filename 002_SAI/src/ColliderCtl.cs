@@ -327,7 +327,8 @@ public class ColliderCtl : MonoBehaviour
             }
             if (!superArmor)
             {
-                target.ToHitState(target.info.converselyTime);
+                //硬直：攻击者的硬直时间乘以目标的受控制比例
+                target.ToHitState((ownerInfo != null ? ownerInfo.converselyTime : 0) * target.info.ctlRate);
                 if (!target.ground || force.y > 0)
                 {
                     target.PlayHitAir();
