@@ -175,9 +175,8 @@ static class Program
         }
         foreach (CharaCtl c in CharaCtl.charaList)
         {
-            if (c == null) continue;
             Vector3 p = c.transform.position;
-            string buffs = string.Join(",", c.buffList.Where(b => b != null).Select(b => b.buffName));
+            string buffs = string.Join(",", c.buffList.Select(b => b.buffName));
             Console.WriteLine(c.info.name + "  team " + c.info.team + "  hp " + F(c.info.hp) + "/" + F(c.info.maxHp) +
                 "  sp " + F(c.info.sp) + "  shield " + F(c.info.shield) + "/" + F(c.info.maxShield) +
                 "  gold " + c.info.gold + "  ani " + c.aniPlayer.preAniName +

@@ -19,8 +19,7 @@ public class BackpackUICtl : MonoBehaviour
     /// <summary>Whose backpack: its controler's Backpack key opens and closes the ring.</summary>
     public CharaCtl chara;
 
-    /// <summary>The ring is open.</summary>
-    public bool zoomState { get; private set; }
+    bool zoomState;
 
     /// <summary>Instantiates the Backpack UI prefab for chara.</summary>
     public static BackpackUICtl Create(CharaCtl chara)
@@ -30,22 +29,17 @@ public class BackpackUICtl : MonoBehaviour
         return backpackCtl;
     }
 
+    /// <summary>The Backpack key opens the ring (every icon moves out onto it) or closes it (back to the centre).</summary>
     void Update()
     {
         if (chara.actionLock) return;
         if (chara.controler.KeyDownOnce(KeyEnum.Backpack))
         {
-            SetZoom(!zoomState);
-        }
-    }
-
-    /// <summary>Opens (true) or closes the ring: every icon moves out onto it or back to the centre.</summary>
-    public void SetZoom(bool zoom)
-    {
-        zoomState = zoom;
-        foreach (ItemUICtl itemUICtl in itemList)
-        {
-            itemUICtl.zoomState = zoom;
+            zoomState = !zoomState;
+            foreach (ItemUICtl itemUICtl in itemList)
+            {
+                itemUICtl.zoomState = zoomState;
+            }
         }
     }
 }

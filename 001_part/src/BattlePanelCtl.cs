@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,13 +16,8 @@ public class BattlePanelCtl : PanelCtl
 
     public TeamManagerCtl team1;
     public TeamManagerCtl team2;
-    /// <summary>The level root and the node the battle takes place in.</summary>
+    /// <summary>The level root the battle takes place in.</summary>
     public SceneCtl sceneCtl;
-    public MapNodeCtl mapNodeCtl;
-
-    /// <summary>The player's chara; it wears its kit in the first frame, after its AI has set its base stats.</summary>
-    CharaCtl playerChara;
-    bool kitWorn;
 
     public static BattlePanelCtl Create()
     {
@@ -37,20 +31,11 @@ public class BattlePanelCtl : PanelCtl
         GameManager.gameState = GameManager.GameState.Battle;
 
         sceneCtl = SceneCtl.Create("BattleScene");
-        mapNodeCtl = MapNodeCtl.Create("MapNode", sceneCtl.transform);
+        MapNodeCtl.Create("MapNode", sceneCtl.transform);
         team1 = new TeamManagerCtl(1);
         team2 = new TeamManagerCtl(2);
 
         CreatePlayer();
-        RenewHint();
-    }
-
-    /// <summary>Shows player 1's Menu and Backpack keys.</summary>
-    void RenewHint()
-    {
-        LanguageInfo uiInfo = GameManager.languagePack.uiInfo;
-        hintLabel.text = uiInfo.Get("MenuKey") + ": " + GameManager.player1Ctl.GetKeyCode(KeyEnum.Menu)
-            + "  " + uiInfo.Get("BackpackKey") + ": " + GameManager.player1Ctl.GetKeyCode(KeyEnum.Backpack);
     }
 
     public TeamManagerCtl Team(int team)
@@ -95,43 +80,28 @@ public class BattlePanelCtl : PanelCtl
             }
         }
 
-        playerChara = chara;
         GameManager.myChara = chara;
         GameManager.instance.cameraLockCtl.AddBind(chara.transform);
+        // worn next frame, after its AI's Start has set its base stats
+        GameManager.AddTask(0, new EventInfo(e => WearKit(chara)));
     }
 
     /// <summary>Resources/Item/StartKit.txt: one item a line, "name [count]" (weapons in slot order).</summary>
     static List<ItemInfo> LoadStartKit()
     {
         List<ItemInfo> kit = new List<ItemInfo>();
-        TextAsset textAsset = Resources.Load<TextAsset>("Item/StartKit");
-        if (textAsset == null)
-        {
-            Debug.LogError("no starting kit Item/StartKit");
-            return kit;
-        }
-        foreach (string rawLine in textAsset.text.Split('\n'))
+        foreach (string rawLine in Resources.Load<TextAsset>("Item/StartKit").text.Split('\n'))
         {
             string line = rawLine.Trim();
             if (line == string.Empty || line.StartsWith("#")) continue;
-            string[] cells = line.Split(new[] { ' ', '\t' }, System.StringSplitOptions.RemoveEmptyEntries);
-            int count = 1;
-            if (cells.Length > 1 && !int.TryParse(cells[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out count))
-            {
-                Debug.LogError("starting kit: bad count: " + line);
-                continue;
-            }
-            ItemBase itemBase = ItemBase.Get(cells[0]);
-            if (itemBase != null)
-            {
-                kit.Add(new ItemInfo(itemBase, count));
-            }
+            string[] cells = line.Split(' ');
+            kit.Add(new ItemInfo(ItemBase.Get(cells[0]), cells.Length > 1 ? int.Parse(cells[1]) : 1));
         }
         return kit;
     }
 
     /// <summary>Wears weapon 0, the equipment and the ornaments; a fresh chara starts with full bars.</summary>
-    void WearKit(CharaCtl chara)
+    static void WearKit(CharaCtl chara)
     {
         foreach (CharaCtl.EquipInfo equipInfo in chara.equipList)
         {
@@ -141,31 +111,23 @@ public class BattlePanelCtl : PanelCtl
         {
             equipInfo.Wear(chara);
         }
-        if (chara.weponList.Count > 0)
-        {
-            CharaCtl.EquipInfo wepon = chara.weponList[0];
-            chara.lastWepon = wepon;
-            wepon.Wear(chara);
-            chara.modelPrefix = wepon.modelPrefix;
-            chara.aniPlayer.SetDefault(wepon.modelPrefix + "Idle");
-            chara.uiBindCtl.SwapWeponUI(0, wepon);
-            chara.WearEquipRecall(wepon);
-        }
+        CharaCtl.EquipInfo wepon = chara.weponList[0];
+        chara.lastWepon = wepon;
+        wepon.Wear(chara);
+        chara.modelPrefix = wepon.modelPrefix;
+        chara.aniPlayer.SetDefault(wepon.modelPrefix + "Idle");
+        chara.uiBindCtl.SwapWeponUI(0, wepon);
+        chara.WearEquipRecall(wepon);
         chara.info.hp = chara.info.maxHp;
         chara.info.shield = chara.info.maxShield;
     }
 
+    /// <summary>Shows player 1's Menu and Backpack keys (they may be rebound).</summary>
     void Update()
     {
-        if (!kitWorn && playerChara != null)
-        {
-            kitWorn = true;
-            WearKit(playerChara);
-        }
-        if (!lockState)
-        {
-            RenewHint();
-        }
+        LanguageInfo uiInfo = GameManager.languagePack.uiInfo;
+        hintLabel.text = uiInfo.Get("MenuKey") + ": " + GameManager.player1Ctl.GetKeyCode(KeyEnum.Menu)
+            + "  " + uiInfo.Get("BackpackKey") + ": " + GameManager.player1Ctl.GetKeyCode(KeyEnum.Backpack);
     }
 
     /// <summary>Ends the battle: destroys the charas of both teams, the level and this panel.</summary>
@@ -173,25 +135,15 @@ public class BattlePanelCtl : PanelCtl
     {
         team1.Clear();
         team2.Clear();
-        if (sceneCtl != null)
-        {
-            Destroy(sceneCtl.gameObject);
-        }
+        Destroy(sceneCtl.gameObject);
         MapNodeCtl.DestroyPubObjs();
         GameManager.instance.cameraLockCtl.bindList.Clear();
-        if (lastBattlePanel == this)
-        {
-            lastBattlePanel = null;
-        }
         Destroy(gameObject);
     }
 
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        if (lastBattlePanel == this)
-        {
-            lastBattlePanel = null;
-        }
+        lastBattlePanel = null;
     }
 }

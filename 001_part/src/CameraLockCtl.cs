@@ -13,13 +13,10 @@ public class CameraLockCtl : MonoBehaviour
     /// <summary>How fast the camera catches up (per second).</summary>
     const float followSpeed = 5;
 
-    /// <summary>Zoom factor now (1 = normal, larger = closer).</summary>
-    public float zoom { get; private set; } = 1;
-    /// <summary>The shake offset of this frame.</summary>
-    public Vector3 shockOffset { get; private set; }
-
     /// <summary>The followed point without shake.</summary>
     Vector3 lockPosition;
+    /// <summary>Zoom factor now (1 = normal, larger = closer).</summary>
+    float zoom = 1;
     float zoomFrom = 1;
     float zoomTo = 1;
     float zoomTime;
@@ -32,13 +29,10 @@ public class CameraLockCtl : MonoBehaviour
 
     public void AddBind(Transform trs)
     {
-        if (!bindList.Contains(trs))
-        {
-            bindList.Add(trs);
-        }
+        bindList.Add(trs);
     }
 
-    /// <summary>Zooms to zoom within time seconds (real time): mode 0 at once, 1 linear, 2 eased.</summary>
+    /// <summary>Zooms to zoom within time seconds (real time): mode 2 eased, else linear.</summary>
     public void Zoom(float zoom, float time, int mode)
     {
         zoomFrom = this.zoom;
@@ -46,11 +40,6 @@ public class CameraLockCtl : MonoBehaviour
         zoomTime = time;
         zoomTimer = 0;
         zoomMode = mode;
-        if (mode == 0 || time <= 0)
-        {
-            this.zoom = zoom;
-            zoomTimer = zoomTime;
-        }
     }
 
     /// <summary>Shakes the camera by up to amplitude, fading out over time seconds.</summary>
@@ -83,7 +72,6 @@ public class CameraLockCtl : MonoBehaviour
             float rate = 1 - Mathf.Clamp01(shockTimer / shockTime);
             shock = new Vector3(Random.Range(-1f, 1f) * shockAmplitude.x, Random.Range(-1f, 1f) * shockAmplitude.y, Random.Range(-1f, 1f) * shockAmplitude.z) * rate;
         }
-        shockOffset = shock;
 
         bindList.RemoveAll(t => t == null);
         if (bindList.Count > 0)
@@ -95,6 +83,6 @@ public class CameraLockCtl : MonoBehaviour
             }
             lockPosition = Vector3.Lerp(lockPosition, sum / bindList.Count, Mathf.Clamp01(dt * followSpeed));
         }
-        transform.position = lockPosition + offset / zoom + shockOffset;
+        transform.position = lockPosition + offset / zoom + shock;
     }
 }

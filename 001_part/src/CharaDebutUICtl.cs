@@ -16,26 +16,17 @@ public class CharaDebutUICtl : MonoBehaviour
     public static CharaDebutUICtl Create(CharaCtl chara, EventInfo onDone)
     {
         CharaDebutUICtl debutCtl = Game.Instantiate<CharaDebutUICtl>(Game.UIObj("CharaDebutUICtl"));
-        string name = chara.info.name;
-        if (GameManager.languagePack != null)
-        {
-            name = GameManager.languagePack.charaInfo.Get(name);
-        }
-        debutCtl.nameLabel.text = name;
+        debutCtl.nameLabel.text = GameManager.languagePack.charaInfo.Get(chara.info.name);
         debutCtl.onDone = onDone;
         return debutCtl;
     }
 
     void Update()
     {
-        if (timer >= showTime) return;
         timer += Game.RealDeltaTime();
         if (timer >= showTime)
         {
-            if (onDone != null)
-            {
-                onDone.Invoke();
-            }
+            onDone.Invoke();
             Destroy(gameObject);
         }
     }

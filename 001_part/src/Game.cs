@@ -19,10 +19,7 @@ public static class Game
     public static T Instantiate<T>(GameObject prefab) where T : Component
     {
         GameObject obj = Object.Instantiate<GameObject>(prefab);
-        if (GameManager.uiRoot != null)
-        {
-            obj.transform.SetParent(GameManager.uiRoot, false);
-        }
+        obj.transform.SetParent(GameManager.uiRoot, false);
         return obj.GetComponent<T>();
     }
 
@@ -71,18 +68,13 @@ public static class Game
         source.volume = volume;
         source.pitch = pitch;
         source.Play();
-        Object.Destroy(obj, source.clip.length / Mathf.Max(Mathf.Abs(pitch), 0.01f));
+        Object.Destroy(obj, source.clip.length / pitch);
     }
 
     /// <summary>Plays a sound without a place (heard where the camera is).</summary>
     public static void PlaySound(string name, string ext, float volume)
     {
-        Vector3 pos = Vector3.zero;
-        if (GameManager.instance != null && GameManager.instance.cameraLockCtl != null)
-        {
-            pos = GameManager.instance.cameraLockCtl.transform.position;
-        }
-        PlaySound(name, ext, pos, volume, 1);
+        PlaySound(name, ext, GameManager.instance.cameraLockCtl.transform.position, volume, 1);
     }
 
     /// <summary>
@@ -95,18 +87,16 @@ public static class Game
         {
             GameObject obj = new GameObject("BGM");
             bgmSource = obj.AddComponent<AudioSource>();
-            MonoEvent fader = obj.AddComponent<MonoEvent>();
-            fader.updateEvent = new EventInfo(e =>
+            obj.AddComponent<MonoEvent>().updateEvent = new EventInfo(e =>
             {
-                if (bgmSource == null) return;
-                bgmSource.volume = bgmFadeTime > 0 ? Mathf.MoveTowards(bgmSource.volume, 1, Time.unscaledDeltaTime / bgmFadeTime) : 1;
+                bgmSource.volume = Mathf.MoveTowards(bgmSource.volume, 1, Time.unscaledDeltaTime / bgmFadeTime);
             });
         }
         AudioClip clip = Resources.Load<AudioClip>("Sound/" + name);
         if (bgmSource.clip == clip && bgmSource.isPlaying && !replay) return;
         bgmFadeTime = fadeTime;
         bgmSource.clip = clip;
-        bgmSource.volume = fadeTime > 0 ? 0 : 1;
+        bgmSource.volume = 0;
         bgmSource.Play();
     }
 }

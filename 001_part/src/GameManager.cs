@@ -25,8 +25,6 @@ public class GameManager : MonoBehaviour
     /// <summary>The local player's chara.</summary>
     public static CharaCtl myChara;
     public static LanguagePack languagePack;
-    /// <summary>Which Resources/Language pack Start loads.</summary>
-    public static string language = "English";
     public static PlayerCtl player1Ctl;
     public static PlayerCtl player2Ctl;
     public static Mode mode;
@@ -53,12 +51,11 @@ public class GameManager : MonoBehaviour
         public bool worldTime;
     }
 
-    static List<TaskInfo> taskList = new List<TaskInfo>();
+    List<TaskInfo> taskList = new List<TaskInfo>();
 
     void Awake()
     {
         instance = this;
-        taskList.Clear();
         Game.worldTimeScale = 1;
         myChara = null;
         mode = Mode.None;
@@ -72,8 +69,8 @@ public class GameManager : MonoBehaviour
 
     void Start()
     {
-        languagePack = LanguagePack.Load(language);
-        //LoadKeyConfigList填入KeySetting.nameEnumDic，一次
+        languagePack = LanguagePack.Load("English");
+        // LoadKeyConfigList adds the key names to nameEnumDic: a new scene starts it afresh
         KeySetting.nameEnumDic.Clear();
         KeyConfigPanelCtl.LoadKeyConfigList();
         ApplyKeyConfig();
@@ -90,21 +87,20 @@ public class GameManager : MonoBehaviour
     /// <summary>Runs task after delay seconds of world time (worldTime) or of real time.</summary>
     public static void AddTask(float delay, EventInfo task, bool worldTime = true)
     {
-        taskList.Add(new TaskInfo { delay = delay, task = task, worldTime = worldTime });
+        instance.taskList.Add(new TaskInfo { delay = delay, task = task, worldTime = worldTime });
     }
 
-    /// <summary>Puts a world object under objRoot.</summary>
+    /// <summary>Puts a world object under the open level (it goes with it), else under objRoot.</summary>
     public static void SetObjParent(Transform trs, bool worldPositionStays = true)
     {
-        trs.SetParent(objRoot, worldPositionStays);
+        trs.SetParent(SceneCtl.lastSceneCtl != null ? SceneCtl.lastSceneCtl.transform : objRoot, worldPositionStays);
     }
 
     void Update()
     {
         RunTasks();
 
-        if (gameState == GameState.Battle && BattlePanelCtl.lastBattlePanel != null && !BattlePanelCtl.lastBattlePanel.lockState
-            && player1Ctl.KeyDownOnce(KeyEnum.Menu))
+        if (gameState == GameState.Battle && !BattlePanelCtl.lastBattlePanel.lockState && player1Ctl.KeyDownOnce(KeyEnum.Menu))
         {
             Game.worldTimeScale = 0;
             Time.timeScale = 0;
@@ -122,15 +118,6 @@ public class GameManager : MonoBehaviour
                 taskList.Remove(taskInfo);
                 taskInfo.task.Invoke();
             }
-        }
-    }
-
-    void OnDestroy()
-    {
-        if (instance == this)
-        {
-            instance = null;
-            taskList.Clear();
         }
     }
 }

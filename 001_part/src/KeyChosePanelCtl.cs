@@ -28,7 +28,6 @@ public class KeyChosePanelCtl : PanelCtl
 
     void Update()
     {
-        if (lockState) return;
         foreach (KeyCode keyCode in keyCodes)
         {
             if (Input.GetKeyDown(keyCode))

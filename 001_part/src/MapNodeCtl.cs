@@ -28,7 +28,7 @@ public class MapNodeCtl : MonoBehaviour
     {
         foreach (GameObject obj in pubAllObjList)
         {
-            if (obj != null) Destroy(obj);
+            Destroy(obj);
         }
         pubAllObjList.Clear();
     }
@@ -42,12 +42,7 @@ public class MapNodeCtl : MonoBehaviour
     {
         foreach (GameObject obj in allObjList)
         {
-            if (obj != null) Destroy(obj);
-        }
-        allObjList.Clear();
-        if (preMapNode == this)
-        {
-            preMapNode = null;
+            Destroy(obj);
         }
     }
 }

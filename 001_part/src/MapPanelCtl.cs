@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// 地图面板：存活时为lastMapPanelCtl
 /// </summary>
@@ -15,19 +13,6 @@ public class MapPanelCtl : PanelCtl
     /// <summary>Closes the map.</summary>
     public void CallDestroy()
     {
-        if (lastMapPanelCtl == this)
-        {
-            lastMapPanelCtl = null;
-        }
         Destroy(gameObject);
-    }
-
-    protected override void OnDestroy()
-    {
-        base.OnDestroy();
-        if (lastMapPanelCtl == this)
-        {
-            lastMapPanelCtl = null;
-        }
     }
 }

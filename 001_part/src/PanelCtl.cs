@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// 面板基类：Create打开以类型命名的UI预制体并锁定父面板，Return关闭并交还控制
@@ -13,10 +12,6 @@ public class PanelCtl : MonoScriptBase
     PanelCtl parentPanel;
     EventInfo returnEvent;
     EventInfo closeEvent;
-    bool closing;
-
-    /// <summary>A prefab text "$Key" is the language pack's uiInfo text of Key.</summary>
-    const string languageMark = "$";
 
     /// <summary>Opens Resources/UI/(T's name) under GameManager.uiRoot; parent stays locked while it is open.</summary>
     public static T Create<T>(PanelCtl parent = null, EventInfo returnEvent = null, EventInfo closeEvent = null) where T : PanelCtl
@@ -25,7 +20,6 @@ public class PanelCtl : MonoScriptBase
         panel.parentPanel = parent;
         panel.returnEvent = returnEvent;
         panel.closeEvent = closeEvent;
-        panel.Localize();
         if (parent != null)
         {
             parent.lockState = true;
@@ -36,15 +30,12 @@ public class PanelCtl : MonoScriptBase
     /// <summary>The panel on top: the newest open panel that is not locked.</summary>
     public static PanelCtl TopPanel()
     {
-        return FindObjectsOfType<PanelCtl>().LastOrDefault(p => !p.lockState && !p.closing);
+        return FindObjectsOfType<PanelCtl>().LastOrDefault(p => !p.lockState);
     }
 
-    /// <summary>Closes this panel: unlocks the parent, invokes returnEvent (param: this panel).</summary>
+    /// <summary>Closes this panel: invokes returnEvent (param: this panel); the parent is unlocked when it is gone.</summary>
     public void Return()
     {
-        if (closing) return;
-        closing = true;
-        UnlockParent();
         if (returnEvent != null)
         {
             returnEvent.Invoke(this);
@@ -52,33 +43,13 @@ public class PanelCtl : MonoScriptBase
         Destroy(gameObject);
     }
 
-    void Localize()
-    {
-        if (GameManager.languagePack == null) return;
-        foreach (Text text in GetComponentsInChildren<Text>())
-        {
-            if (text.text != null && text.text.StartsWith(languageMark))
-            {
-                text.text = GameManager.languagePack.uiInfo.Get(text.text.Substring(languageMark.Length));
-            }
-        }
-    }
-
     protected virtual void OnDestroy()
     {
-        closing = true;
         if (closeEvent != null)
         {
             closeEvent.Invoke(this);
         }
-        UnlockParent();
-    }
-
-    /// <summary>Unlocks the parent unless another of its panels is still open over it.</summary>
-    void UnlockParent()
-    {
-        if (parentPanel == null) return;
-        if (!FindObjectsOfType<PanelCtl>().Any(p => p != this && !p.closing && p.parentPanel == parentPanel))
+        if (parentPanel != null)
         {
             parentPanel.lockState = false;
         }

@@ -17,11 +17,9 @@ public class PlayerCtl
         keyDic[keyEnum] = keyCode;
     }
 
-    /// <summary>The key bound to keyEnum; KeyCode.None when unbound.</summary>
     public KeyCode GetKeyCode(KeyEnum keyEnum)
     {
-        KeyCode keyCode;
-        return keyDic.TryGetValue(keyEnum, out keyCode) ? keyCode : KeyCode.None;
+        return keyDic[keyEnum];
     }
 
     /// <summary>Binds the keys of a key list (names through KeySetting.nameEnumDic).</summary>
@@ -36,15 +34,13 @@ public class PlayerCtl
     /// <summary>The key is held.</summary>
     public bool Key(KeyEnum keyEnum)
     {
-        KeyCode keyCode = GetKeyCode(keyEnum);
-        return keyCode != KeyCode.None && Input.GetKey(keyCode);
+        return Input.GetKey(GetKeyCode(keyEnum));
     }
 
     /// <summary>The key went down this frame.</summary>
     public bool KeyDown(KeyEnum keyEnum)
     {
-        KeyCode keyCode = GetKeyCode(keyEnum);
-        return keyCode != KeyCode.None && Input.GetKeyDown(keyCode);
+        return Input.GetKeyDown(GetKeyCode(keyEnum));
     }
 
     /// <summary>The key went down this frame and no other KeyDownOnce took it yet (one press moves one thing).</summary>

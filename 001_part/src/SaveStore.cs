@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -11,7 +10,7 @@ public class SaveStore
 {
     static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 
-    public string path { get; private set; }
+    string path;
 
     /// <summary>key → { "type": assembly-qualified type name, "value": the value as json }</summary>
     JsonObject root = new JsonObject();
@@ -31,7 +30,7 @@ public class SaveStore
     {
         JsonNode entry = root[key];
         if (entry == null) return null;
-        return entry["value"].Deserialize(FindType((string)entry["type"]), options);
+        return entry["value"].Deserialize(Type.GetType((string)entry["type"], true), options);
     }
 
     /// <summary>Stores value under key and writes the file at once.</summary>
@@ -42,13 +41,7 @@ public class SaveStore
             ["type"] = value.GetType().AssemblyQualifiedName,
             ["value"] = JsonSerializer.SerializeToNode(value, value.GetType(), options),
         };
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        Directory.CreateDirectory(Game.saveFolder);
         File.WriteAllText(path, root.ToJsonString(options));
-    }
-
-    /// <summary>A type by its assembly-qualified name, matching loaded assemblies by simple name (any version).</summary>
-    static Type FindType(string typeName)
-    {
-        return Type.GetType(typeName, name => AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name.Name), null, true);
     }
 }

@@ -22,9 +22,6 @@ public class SceneCtl : MonoBehaviour
 
     void OnDestroy()
     {
-        if (lastSceneCtl == this)
-        {
-            lastSceneCtl = null;
-        }
+        lastSceneCtl = null;
     }
 }

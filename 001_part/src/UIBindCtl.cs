@@ -16,13 +16,6 @@ public class UIBindCtl : MonoBehaviour
 
     void Update()
     {
-        Renew();
-    }
-
-    /// <summary>Moves the UI to the top of bind.</summary>
-    public void Renew()
-    {
-        if (bind == null) return;
         Bounds bounds = bind.bounds;
         transform.position = new Vector3(bounds.center.x, bounds.max.y + height, bounds.center.z);
     }

@@ -42,10 +42,7 @@ public class AfterImageCtl : MonoBehaviour
     private static AfterImageCtl Create(Transform target, Color c1, Color c2, float fade)
     {
         GameObject obj = new GameObject("AfterImage");
-        if (GameManager.objRoot != null)
-        {
-            obj.transform.SetParent(GameManager.objRoot, false);
-        }
+        GameManager.SetObjParent(obj.transform, false);
         obj.transform.position = target.position;
         AfterImageCtl ctl = obj.AddComponent<AfterImageCtl>();
         ctl.fromColor = c1;
@@ -53,7 +50,7 @@ public class AfterImageCtl : MonoBehaviour
         ctl.fade = fade;
         foreach (SpriteRenderer render in target.GetComponentsInChildren<SpriteRenderer>())
         {
-            if (!render.enabled || render.sprite == null || !render.gameObject.activeInHierarchy)
+            if (!render.enabled || !render.gameObject.activeInHierarchy)
             {
                 continue;
             }
@@ -75,7 +72,7 @@ public class AfterImageCtl : MonoBehaviour
     private void Update()
     {
         timer += Game.WorldDeltaTime();
-        float t = fade > 0f ? Mathf.Clamp01(timer / fade) : 1f;
+        float t = Mathf.Clamp01(timer / fade);
         Color color = Color.Lerp(fromColor, toColor, t);
         foreach (SpriteRenderer render in renders)
         {

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class AimMove
 {
-    public readonly CharaCtl chara;
+    private readonly CharaCtl chara;
     /// <summary>
     /// 是否移动
     /// </summary>
@@ -58,13 +58,13 @@ public class AimMove
         {
             move = false;
         }
-        if (!move || !chara.isLiving || chara.hitState || chara.inControlState || chara.lockAniPlay || chara.actionLock)
+        if (!move || chara.hitState || chara.inControlState || chara.lockAniPlay || chara.actionLock)
         {
             return;
         }
         Transform transform = chara.transform;
         Vector3 delta = aimPosition - transform.localPosition;
-        bool hover = chara.info.fly && chara.rigidbody != null && !chara.rigidbody.useGravity;
+        bool hover = chara.info.fly && !chara.rigidbody.useGravity;
         if (!hover)
         {
             delta.y = 0;

@@ -25,7 +25,7 @@ public class AniPlayer
         /// </summary>
         public bool TryGetTag(string tag, out float time)
         {
-            if (tag != null && tags.TryGetValue(tag, out time))
+            if (tags.TryGetValue(tag, out time))
             {
                 return true;
             }
@@ -56,8 +56,8 @@ public class AniPlayer
     private static readonly Dictionary<string, Dictionary<string, Clip>> modelDic = new Dictionary<string, Dictionary<string, Clip>>();
     private static readonly HashSet<string> warnedSet = new HashSet<string>();
 
-    public readonly CharaCtl chara;
-    public readonly string modelName;
+    private readonly CharaCtl chara;
+    private readonly string modelName;
 
     /// <summary>
     /// 播放速度（负数倒放）
@@ -68,14 +68,13 @@ public class AniPlayer
     /// </summary>
     public float speedRate = 1;
     /// <summary>
-    /// 开场动画结束时触发（没有开场动画时立即触发）
+    /// 第一次更新时触发
     /// </summary>
     public EventInfo startEndEvent;
 
     private readonly Dictionary<string, Clip> clips;
     private readonly List<PendingEvent> events = new List<PendingEvent>();
     private Clip clip;
-    private bool startEnded = false;
     private float sleepTimer = 0;
     private PlayMode mode = PlayMode.Normal;
     private string rangeFromTag;
@@ -90,7 +89,6 @@ public class AniPlayer
         this.chara = chara;
         this.modelName = modelName;
         clips = LoadModel(modelName);
-        defaultName = "Idle";
     }
 
     /// <summary>
@@ -104,7 +102,7 @@ public class AniPlayer
     /// <summary>
     /// 默认（待机）片段
     /// </summary>
-    public string defaultName { get; private set; }
+    public string defaultName { get; private set; } = "Idle";
     /// <summary>
     /// 每次播放新片段加1
     /// </summary>
@@ -124,7 +122,7 @@ public class AniPlayer
     public int GetTagTime(string tag)
     {
         float time;
-        if (clip != null && clip.TryGetTag(tag, out time))
+        if (clip.TryGetTag(tag, out time))
         {
             return Mathf.RoundToInt(time * 60f);
         }
@@ -133,23 +131,7 @@ public class AniPlayer
 
     public bool HasClip(string name)
     {
-        return name != null && clips.ContainsKey(name);
-    }
-
-    /// <summary>
-    /// 开始：有"Start"片段时先播放它，否则播放默认片段
-    /// </summary>
-    public void Begin()
-    {
-        if (HasClip("Start"))
-        {
-            StartClip("Start", 0);
-        }
-        else
-        {
-            startEnded = true;
-            PlayDefault();
-        }
+        return clips.ContainsKey(name);
     }
 
     /// <summary>
@@ -184,12 +166,9 @@ public class AniPlayer
         defaultName = name;
         if (playing && preAniName != name)
         {
-            bool cancel = chara != null && chara.actionCancel;
+            bool cancel = chara.actionCancel;
             PlayDefault();
-            if (chara != null)
-            {
-                chara.actionCancel = cancel;
-            }
+            chara.actionCancel = cancel;
         }
     }
 
@@ -200,7 +179,7 @@ public class AniPlayer
     {
         PendingEvent pending = new PendingEvent();
         pending.eventInfo = eventInfo;
-        if (clip == null || !clip.TryGetTag(eventInfo.name, out pending.time))
+        if (!clip.TryGetTag(eventInfo.name, out pending.time))
         {
             pending.atEnd = true;
         }
@@ -217,28 +196,15 @@ public class AniPlayer
     /// </summary>
     public void Code(string code)
     {
-        string[] parts = code.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        if (parts.Length == 0)
-        {
-            return;
-        }
+        string[] parts = code.Split(' ');
         switch (parts[0])
         {
             case "fAdd":
-                if (chara != null && parts.Length >= 5)
-                {
-                    Vector3 force = new Vector3(Parse(parts[1]) * chara.faceRate, Parse(parts[2]), Parse(parts[3]));
-                    chara.CreateNewF(force, Parse(parts[4]), true);
-                }
+                Vector3 force = new Vector3(Parse(parts[1]) * chara.faceRate, Parse(parts[2]), Parse(parts[3]));
+                chara.CreateNewF(force, Parse(parts[4]), true);
                 break;
             case "speedRate":
-                if (parts.Length >= 2)
-                {
-                    speedRate = Parse(parts[1]);
-                }
-                break;
-            default:
-                Debug.LogWarning("AniPlayer: unknown code " + code);
+                speedRate = Parse(parts[1]);
                 break;
         }
     }
@@ -295,7 +261,7 @@ public class AniPlayer
     public bool InRange(string fromTag, string toTag)
     {
         float from, to;
-        if (clip == null || !clip.TryGetTag(fromTag, out from) || !clip.TryGetTag(toTag, out to))
+        if (!clip.TryGetTag(fromTag, out from) || !clip.TryGetTag(toTag, out to))
         {
             return false;
         }
@@ -312,7 +278,7 @@ public class AniPlayer
     public bool ReachedTag(string tag)
     {
         float time;
-        return clip != null && clip.TryGetTag(tag, out time) && playTimer >= time;
+        return clip.TryGetTag(tag, out time) && playTimer >= time;
     }
 
     /// <summary>
@@ -332,11 +298,7 @@ public class AniPlayer
 
     public void Update(float dt)
     {
-        if (clip == null)
-        {
-            return;
-        }
-        if (startEnded && startEndEvent != null)
+        if (startEndEvent != null)
         {
             EventInfo startEvent = startEndEvent;
             startEndEvent = null;
@@ -400,7 +362,7 @@ public class AniPlayer
             {
                 return;
             }
-            if (clip.loop && clip.length > 0)
+            if (clip.loop)
             {
                 playTimer = Mathf.Repeat(now - clip.length, clip.length);
                 FireRange(0, playTimer, id);
@@ -413,6 +375,7 @@ public class AniPlayer
         FireRange(prev, now, id);
     }
 
+    //倒放（只有单次片段倒放）
     private void Backward(float step)
     {
         int id = playId;
@@ -421,17 +384,10 @@ public class AniPlayer
         if (now <= 0)
         {
             playTimer = 0;
-            if (!FireRange(0, prev, id))
+            if (FireRange(0, prev, id))
             {
-                return;
+                EndClip(id);
             }
-            if (clip.loop && clip.length > 0)
-            {
-                playTimer = clip.length - Mathf.Repeat(-now, clip.length);
-                FireRange(playTimer, clip.length, id);
-                return;
-            }
-            EndClip(id);
             return;
         }
         playTimer = now;
@@ -448,30 +404,20 @@ public class AniPlayer
                 return;
             }
         }
-        if (preAniName == "Start")
+        chara.actionCancel = true;
+        if (chara.HoldAtAniEnd())
         {
-            startEnded = true;
-        }
-        if (chara != null)
-        {
-            chara.actionCancel = true;
-            if (chara.HoldAtAniEnd())
-            {
-                playTimer = speed * speedRate >= 0 ? clip.length : 0;
-                return;
-            }
+            playTimer = speed * speedRate >= 0 ? clip.length : 0;
+            return;
         }
         PlayDefault();
-        if (chara != null)
-        {
-            chara.actionIndex = 0;
-        }
+        chara.actionIndex = 0;
     }
 
     //触发[from, to]内的标记事件，片段被换掉时返回false
     private bool FireRange(float from, float to, int id)
     {
-        if (chara != null && (Crossed("cancel", from, to) || Crossed("end", from, to)))
+        if (Crossed("cancel", from, to) || Crossed("end", from, to))
         {
             chara.actionCancel = true;
         }
@@ -493,13 +439,13 @@ public class AniPlayer
         return clip.tags.TryGetValue(tag, out time) && time >= from && time <= to;
     }
 
+    //已被清掉的事件不再触发；片段被换掉时返回false
     private bool Fire(PendingEvent pending, int id)
     {
-        if (!events.Remove(pending))
+        if (events.Remove(pending))
         {
-            return playId == id;
+            pending.eventInfo.Invoke();
         }
-        pending.eventInfo.Invoke();
         return playId == id;
     }
 
@@ -535,17 +481,14 @@ public class AniPlayer
         mode = PlayMode.Normal;
         rangeEvent = null;
         rangeDone = false;
-        if (chara != null)
-        {
-            chara.AniStarted(name == defaultName);
-        }
+        chara.AniStarted(name == defaultName);
     }
 
     //模型没有的片段按0.5秒的单次片段播放
     private Clip GetClip(string name)
     {
         Clip target;
-        if (name != null && clips.TryGetValue(name, out target))
+        if (clips.TryGetValue(name, out target))
         {
             return target;
         }
@@ -554,7 +497,7 @@ public class AniPlayer
             Debug.LogWarning("AniPlayer: model " + modelName + " has no clip " + name);
         }
         target = new Clip();
-        target.name = name ?? "";
+        target.name = name;
         target.length = 0.5f;
         return target;
     }
@@ -563,40 +506,28 @@ public class AniPlayer
     private static Dictionary<string, Clip> LoadModel(string modelName)
     {
         Dictionary<string, Clip> dic;
-        if (modelDic.TryGetValue(modelName ?? "", out dic))
+        if (modelDic.TryGetValue(modelName, out dic))
         {
             return dic;
         }
         dic = new Dictionary<string, Clip>();
-        TextAsset asset = Resources.Load<TextAsset>("Ani/" + modelName);
-        if (asset == null)
+        foreach (string rawLine in Resources.Load<TextAsset>("Ani/" + modelName).text.Split('\n'))
         {
-            Debug.LogWarning("AniPlayer: no animation file Ani/" + modelName);
-        }
-        else
-        {
-            foreach (string rawLine in asset.text.Split('\n'))
+            string line = rawLine.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
             {
-                string line = rawLine.Trim();
-                if (line.Length == 0 || line.StartsWith("#"))
-                {
-                    continue;
-                }
-                Clip clip = ParseClip(line);
-                dic[clip.name] = clip;
+                continue;
             }
+            Clip clip = ParseClip(line);
+            dic[clip.name] = clip;
         }
-        modelDic[modelName ?? ""] = dic;
+        modelDic[modelName] = dic;
         return dic;
     }
 
     private static Clip ParseClip(string line)
     {
         string[] parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-        if (parts.Length < 3)
-        {
-            throw new FormatException("AniPlayer: bad clip line: " + line);
-        }
         Clip clip = new Clip();
         clip.name = parts[0];
         clip.length = Parse(parts[1]);
@@ -604,10 +535,6 @@ public class AniPlayer
         for (int i = 3; i < parts.Length; i++)
         {
             int split = parts[i].IndexOf('=');
-            if (split <= 0)
-            {
-                throw new FormatException("AniPlayer: bad tag " + parts[i] + " in: " + line);
-            }
             clip.tags[parts[i].Substring(0, split)] = Parse(parts[i].Substring(split + 1));
         }
         return clip;

@@ -27,10 +27,9 @@ public class ArrowCtl : MonoBehaviour
     private CharaCtl owner;
     private CharaCtl.AtkBoxEventParamsInfo pars;
     private bool gravity;
-    private float faceRate = 1f;
+    private float faceRate;
     private Vector3 velocity = Vector3.zero;
     private float lifeTime = 5f;
-    private bool ended = false;
     //追踪目标
     private Collider aimTarget;
     private float aimSpeed;
@@ -42,19 +41,13 @@ public class ArrowCtl : MonoBehaviour
     public static ArrowCtl Create(CharaCtl owner, string arrowName, Vector3 pos, CharaCtl.AtkBoxEventParamsInfo pars, bool gravity)
     {
         GameObject obj = new GameObject(arrowName);
-        if (GameManager.objRoot != null)
-        {
-            obj.transform.SetParent(GameManager.objRoot, false);
-        }
+        GameManager.SetObjParent(obj.transform, false);
         obj.transform.position = pos;
         ArrowCtl ctl = obj.AddComponent<ArrowCtl>();
         ctl.owner = owner;
         ctl.pars = pars;
         ctl.gravity = gravity;
-        if (owner != null && owner.faceRate < 0)
-        {
-            ctl.faceRate = -1f;
-        }
+        ctl.faceRate = owner.faceRate;
         ctl.colliderCtl = obj.AddComponent<ColliderCtl>();
         //箭矢自己检测命中与落地
         ctl.colliderCtl.enabled = false;
@@ -100,16 +93,11 @@ public class ArrowCtl : MonoBehaviour
 
     private void Update()
     {
-        if (ended)
-        {
-            return;
-        }
         float dt = Game.WorldDeltaTime();
         if (aimTarget != null)
         {
             Vector3 desired = (aimTarget.bounds.center - transform.position).normalized;
-            Vector3 dir = velocity.sqrMagnitude > 0f ? velocity.normalized : desired;
-            dir = Vector3.Lerp(dir, desired, 1f - Mathf.Pow(1f - Mathf.Clamp01(aimTurn), dt * 60f)).normalized;
+            Vector3 dir = Vector3.Lerp(velocity.normalized, desired, 1f - Mathf.Pow(1f - aimTurn, dt * 60f)).normalized;
             velocity = dir * aimSpeed;
         }
         else if (gravity)
@@ -137,14 +125,10 @@ public class ArrowCtl : MonoBehaviour
     //命中第一个可攻击的角色
     private bool CheckHit()
     {
-        if (ReferenceEquals(owner, null))
-        {
-            return false;
-        }
         Bounds box = new Bounds(transform.position, Vector3.Scale(boxSize, transform.lossyScale));
         foreach (CharaCtl target in CharaCtl.charaList.ToArray())
         {
-            if (target == null || !ColliderCtl.CanHit(owner, target, pars))
+            if (!ColliderCtl.CanHit(owner, target, pars))
             {
                 continue;
             }
@@ -154,7 +138,6 @@ public class ArrowCtl : MonoBehaviour
                 continue;
             }
             Vector3 point = targetBounds.ClosestPoint(transform.position);
-            ended = true;
             //命中结算（伤害、击退，以及此时的 pars.onAtkEnd）
             bool landed = ColliderCtl.Hit(owner, target, pars, point);
             if (onCollisionEvent != null)
@@ -175,10 +158,9 @@ public class ArrowCtl : MonoBehaviour
         Vector3 point = transform.position;
         point.y = 0f;
         transform.position = point;
-        EventInfo sceneEvent = colliderCtl != null ? colliderCtl.onCollisionSceneObjEvent : null;
+        EventInfo sceneEvent = colliderCtl.onCollisionSceneObjEvent;
         if (sceneEvent != null)
         {
-            ended = true;
             sceneEvent.Invoke(point);
             End(point, null);
         }
@@ -190,7 +172,6 @@ public class ArrowCtl : MonoBehaviour
 
     private void End(Vector3 point, EventInfo endEvent)
     {
-        ended = true;
         if (endEvent != null)
         {
             endEvent.Invoke(point);

@@ -35,13 +35,9 @@ public class BuffCtl : MonoBehaviour
     /// </summary>
     public static BuffCtl Create(CharaCtl target, string buffName, int level, float time)
     {
-        if (target == null)
-        {
-            return null;
-        }
         foreach (BuffCtl buff in target.buffList)
         {
-            if (buff != null && !buff.ended && buff.buffName == buffName)
+            if (buff.buffName == buffName)
             {
                 buff.time = Mathf.Max(buff.time, time);
                 buff.level = Mathf.Max(buff.level, level);
@@ -81,10 +77,6 @@ public class BuffCtl : MonoBehaviour
 
     private void Update()
     {
-        if (ended)
-        {
-            return;
-        }
         float dt = Game.WorldDeltaTime();
         switch (buffName)
         {
@@ -114,21 +106,13 @@ public class BuffCtl : MonoBehaviour
     //按最大生命的比例扣血
     private void Damage(float rate)
     {
-        if (target.isLiving)
-        {
-            target.info.hp = Mathf.Max(0f, target.info.hp - target.info.maxHp * rate);
-        }
+        target.info.hp = Mathf.Max(0f, target.info.hp - target.info.maxHp * rate);
     }
 
     //撤销作用并离开目标的buff表
     private void End()
     {
-        if (ended)
-        {
-            return;
-        }
         ended = true;
-        control = false;
         switch (buffName)
         {
             case "Slow":
@@ -141,13 +125,12 @@ public class BuffCtl : MonoBehaviour
         target.buffList.Remove(this);
     }
 
+    //被直接销毁时（如 Destroy(buff)）撤销作用，并连同其物体一起销毁
     private void OnDestroy()
     {
-        bool destroyedAlone = !ended;
-        End();
-        //只销毁了组件时（如 Destroy(buff)），连同其物体一起销毁
-        if (destroyedAlone && gameObject != null)
+        if (!ended)
         {
+            End();
             Destroy(gameObject);
         }
     }

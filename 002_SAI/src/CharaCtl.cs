@@ -12,9 +12,9 @@ public class CharaCtl : MonoBehaviour
     public class AtkBoxEventParamsInfo
     {
         /// <summary>
-        /// 出现碰撞的动画标记，未设置时为"atk"
+        /// 出现碰撞的动画标记
         /// </summary>
-        public string tag;
+        public string tag = "atk";
         /// <summary>
         /// 命中特效
         /// </summary>
@@ -112,13 +112,11 @@ public class CharaCtl : MonoBehaviour
         public string modelPrefix;
         public WeponType wpType;
 
-        private CharaCtl wearer;
-
         public EquipInfo(ItemBase itemBase)
         {
             this.itemBase = itemBase;
             equipName = itemBase.name;
-            modelPrefix = itemBase.modelPrefix ?? "";
+            modelPrefix = itemBase.modelPrefix;
             wpType = itemBase.wpType;
         }
 
@@ -127,11 +125,6 @@ public class CharaCtl : MonoBehaviour
         /// </summary>
         public void Wear(CharaCtl chara)
         {
-            if (wearer != null)
-            {
-                Remove(wearer);
-            }
-            wearer = chara;
             Apply(chara, 1);
         }
 
@@ -140,11 +133,6 @@ public class CharaCtl : MonoBehaviour
         /// </summary>
         public void Remove(CharaCtl chara)
         {
-            if (wearer != chara || chara == null)
-            {
-                return;
-            }
-            wearer = null;
             Apply(chara, -1);
         }
 
@@ -157,8 +145,6 @@ public class CharaCtl : MonoBehaviour
             info.maxShield += itemBase.maxShield * sign;
             info.baseAtkSpeed += itemBase.atkSpeed * sign;
             info.baseMovSpeed += itemBase.movSpeed * sign;
-            info.hp = Mathf.Min(info.hp, info.maxHp);
-            info.shield = Mathf.Min(info.shield, info.maxShield);
         }
     }
 
@@ -206,7 +192,7 @@ public class CharaCtl : MonoBehaviour
     public EquipInfo lastWepon;
 
     /// <summary>
-    /// 模型名（动画文件名），默认为预制体名
+    /// 模型名（动画文件名），即预制体名
     /// </summary>
     public string modelName;
     /// <summary>
@@ -235,9 +221,6 @@ public class CharaCtl : MonoBehaviour
 
     private const float groundHeight = 0.01f;
     private int face = 1;
-    private bool living = true;
-    private bool dead = false;
-    private bool ended = false;
     private bool hitFlag = false;
     private float hitTimer = 0;
     private bool fLockFlag = false;
@@ -248,7 +231,6 @@ public class CharaCtl : MonoBehaviour
     private Vector3 lastPosition;
     private float shakeTimer = 0;
     private Transform partsRoot;
-    private Vector3 partsRootPosition;
     private float goneAlpha = 1;
     private float goneSpeed = 0;
     private CharaCtl lastAttacker;
@@ -275,11 +257,7 @@ public class CharaCtl : MonoBehaviour
         }
     }
 
-    public bool isLiving
-    {
-        get { return living; }
-        set { living = value; }
-    }
+    public bool isLiving { get; set; } = true;
 
     /// <summary>
     /// 受击硬直中
@@ -320,14 +298,7 @@ public class CharaCtl : MonoBehaviour
     {
         get
         {
-            foreach (BuffCtl buff in buffList)
-            {
-                if (buff != null && buff.control)
-                {
-                    return true;
-                }
-            }
-            return false;
+            return buffList.Exists(buff => buff.control);
         }
     }
 
@@ -338,7 +309,7 @@ public class CharaCtl : MonoBehaviour
     {
         get
         {
-            return living && !hitFlag && aniPlayer != null &&
+            return isLiving && !hitFlag &&
                 (aniPlayer.preAniName == aniPlayer.defaultName || CheckAniName("Idle") || CheckAniName("Move"));
         }
     }
@@ -359,6 +330,14 @@ public class CharaCtl : MonoBehaviour
     public bool goneState { get; private set; }
 
     /// <summary>
+    /// 可被碰到：活着、未消失、物体激活
+    /// </summary>
+    public bool touchable
+    {
+        get { return isLiving && !goneState && gameObject.activeInHierarchy; }
+    }
+
+    /// <summary>
     /// 交互中（不接受按键）
     /// </summary>
     public bool interactiveState
@@ -374,78 +353,30 @@ public class CharaCtl : MonoBehaviour
         get { return Mathf.RoundToInt(-transform.position.z * 100f); }
     }
 
+    //预制体已绑定 shapeCollider、indicatorTrs（Chara 还有 rigidCollider），根上有 Rigidbody 与 AI
     private void Awake()
     {
-        if (string.IsNullOrEmpty(modelName))
-        {
-            modelName = gameObject.name.Replace("(Clone)", "").Trim();
-        }
-        if (string.IsNullOrEmpty(info.name))
-        {
-            info.name = modelName;
-        }
-        info.sp = info.maxSp;
+        modelName = gameObject.name;
+        info.name = modelName;
         orgScale = transform.localScale;
-        if (rigidbody == null)
-        {
-            rigidbody = GetComponent<Rigidbody>() ?? gameObject.AddComponent<Rigidbody>();
-        }
-        if (shapeCollider == null)
-        {
-            Transform shape = transform.Find("Shape");
-            if (shape == null)
-            {
-                shape = new GameObject("Shape").transform;
-                shape.SetParent(transform, false);
-            }
-            shapeCollider = shape.GetComponent<BoxCollider>() ?? shape.gameObject.AddComponent<BoxCollider>();
-        }
+        rigidbody = GetComponent<Rigidbody>();
         shapeCollider.size = new Vector3(shapeWidth, shapeHeight, shapeDepth);
         shapeCollider.center = new Vector3(0, shapeHeight * 0.5f, 0);
         if (rigidCollider == null)
         {
-            Transform rigid = transform.Find("Rigid");
-            rigidCollider = rigid != null ? rigid.GetComponent<Collider>() : null;
-            if (rigidCollider == null)
-            {
-                rigidCollider = shapeCollider;
-            }
+            rigidCollider = shapeCollider;
         }
-        if (indicatorTrs == null)
-        {
-            indicatorTrs = transform.Find("Indicator");
-            if (indicatorTrs == null)
-            {
-                indicatorTrs = new GameObject("Indicator").transform;
-                indicatorTrs.SetParent(transform, false);
-            }
-        }
-        if (indicatorTrs.localPosition == Vector3.zero)
-        {
-            indicatorTrs.localPosition = new Vector3(0, shapeHeight * 0.5f, 0);
-        }
+        indicatorTrs.localPosition = new Vector3(0, shapeHeight * 0.5f, 0);
         partsRoot = transform.Find("Parts");
-        if (partsRoot != null)
+        foreach (SpriteRenderer render in partsRoot.GetComponentsInChildren<SpriteRenderer>())
         {
-            partsRootPosition = partsRoot.localPosition;
-        }
-        foreach (SpriteRenderer render in (partsRoot != null ? partsRoot : transform).GetComponentsInChildren<SpriteRenderer>())
-        {
-            if (render.sprite == null)
-            {
-                render.sprite = Resources.Load<Sprite>("Chara/" + modelName + "/" + render.gameObject.name);
-            }
+            render.sprite = Resources.Load<Sprite>("Chara/" + modelName + "/" + render.gameObject.name);
             partsList.Add(new PartInfo(render));
         }
-        if (ai == null)
-        {
-            ai = GetComponent<AIBase>();
-        }
+        ai = GetComponent<AIBase>();
         aniPlayer = new AniPlayer(this, modelName);
         aimMove = new AimMove(this);
-        aniPlayer.Begin();
-        lastPosition = transform.position;
-        wasGround = ground;
+        aniPlayer.PlayDefault();
         charaList.Add(this);
     }
 
@@ -457,13 +388,9 @@ public class CharaCtl : MonoBehaviour
 
     private void Update()
     {
-        if (dead)
-        {
-            return;
-        }
         deltaPosition = transform.position - lastPosition;
         lastPosition = transform.position;
-        if (!living || info.hp <= 0)
+        if (!isLiving || info.hp <= 0)
         {
             Death();
             return;
@@ -471,7 +398,7 @@ public class CharaCtl : MonoBehaviour
         float dt = Game.WorldDeltaTime();
         UpdateTimers(dt);
         UpdateGround();
-        if (fLockState && rigidbody != null)
+        if (fLockState)
         {
             rigidbody.velocity = Vector3.zero;
         }
@@ -480,13 +407,12 @@ public class CharaCtl : MonoBehaviour
         aniPlayer.Update(holdAir ? 0 : dt);
         aimMove.Update(dt);
         summonlist.RemoveAll(c => c == null || !c.isLiving);
-        buffList.RemoveAll(b => b == null);
     }
 
     //玩家的行走在AI按键（出招、举盾）之后
     private void LateUpdate()
     {
-        if (!dead && living && controler != null && (ai == null || !ai.aiControl))
+        if (isLiving && controler != null && !ai.aiControl)
         {
             UpdatePlayerMove(Game.WorldDeltaTime());
         }
@@ -518,10 +444,10 @@ public class CharaCtl : MonoBehaviour
                 fLockTimer = 0;
             }
         }
-        if (shakeTimer > 0 && partsRoot != null)
+        if (shakeTimer > 0)
         {
             shakeTimer -= dt;
-            partsRoot.localPosition = partsRootPosition + (shakeTimer > 0 ? Vector3.right * Mathf.Sin(shakeTimer * 80f) * 0.05f : Vector3.zero);
+            partsRoot.localPosition = shakeTimer > 0 ? Vector3.right * Mathf.Sin(shakeTimer * 80f) * 0.05f : Vector3.zero;
         }
         if (goneSpeed != 0)
         {
@@ -532,12 +458,9 @@ public class CharaCtl : MonoBehaviour
             }
             foreach (PartInfo part in partsList)
             {
-                if (part.render != null)
-                {
-                    Color color = part.render.color;
-                    color.a = goneAlpha;
-                    part.render.color = color;
-                }
+                Color color = part.render.color;
+                color.a = goneAlpha;
+                part.render.color = color;
             }
         }
     }
@@ -548,7 +471,6 @@ public class CharaCtl : MonoBehaviour
         bool isGround = ground;
         if (isGround && !wasGround)
         {
-            wasGround = true;
             if (!lockAniPlay)
             {
                 aniPlayer.Land();
@@ -568,7 +490,7 @@ public class CharaCtl : MonoBehaviour
     //玩家用方向键移动
     private void UpdatePlayerMove(float dt)
     {
-        if (actionLock || hitFlag || inControlState || lockAniPlay || !inBaseState)
+        if (actionLock || inControlState || lockAniPlay || !inBaseState)
         {
             return;
         }
@@ -658,10 +580,7 @@ public class CharaCtl : MonoBehaviour
 
     public void FacingAimChara(CharaCtl chara)
     {
-        if (chara != null)
-        {
-            FacingPosition(chara.transform.position);
-        }
+        FacingPosition(chara.transform.position);
     }
 
     /// <summary>
@@ -669,11 +588,7 @@ public class CharaCtl : MonoBehaviour
     /// </summary>
     public Bounds GetShapeBounds()
     {
-        if (shapeCollider != null)
-        {
-            return shapeCollider.bounds;
-        }
-        return new Bounds(transform.position + Vector3.up * shapeHeight * 0.5f, new Vector3(shapeWidth, shapeHeight, shapeDepth));
+        return shapeCollider.bounds;
     }
 
     /// <summary>
@@ -782,11 +697,11 @@ public class CharaCtl : MonoBehaviour
     #region 输入
 
     /// <summary>
-    /// 方向键的单位偏向（右-左，0，上-下）；horizontal为真时只取左右（招式的方向，下键还用于举盾）
+    /// 方向键的单位偏向（右-左，0，上-下），AI角色为0；horizontal为真时只取左右（招式的方向，下键还用于举盾）
     /// </summary>
     public Vector3 GetDirectionBias(bool horizontal)
     {
-        if (controler == null || actionLock)
+        if (controler == null)
         {
             return Vector3.zero;
         }
@@ -802,10 +717,6 @@ public class CharaCtl : MonoBehaviour
     /// </summary>
     public int WeponKeyDown()
     {
-        if (controler == null || actionLock)
-        {
-            return -1;
-        }
         for (int i = 0; i < 3; i++)
         {
             if (controler.KeyDown(WpIndexToKeyEnum(i)))
@@ -830,14 +741,10 @@ public class CharaCtl : MonoBehaviour
     }
 
     /// <summary>
-    /// 换上装备后的回调：更新待机动画并修正属性
+    /// 换上装备后的回调：生命与护盾不超过新的上限
     /// </summary>
     public void WearEquipRecall(EquipInfo equipInfo)
     {
-        if (!aniPlayer.HasClip(aniPlayer.defaultName))
-        {
-            aniPlayer.SetDefault(ModAniName("Idle"));
-        }
         info.hp = Mathf.Min(info.hp, info.maxHp);
         info.shield = Mathf.Min(info.shield, info.maxShield);
     }
@@ -851,7 +758,7 @@ public class CharaCtl : MonoBehaviour
     /// </summary>
     public string ModAniName(string aniName)
     {
-        if (!string.IsNullOrEmpty(modelPrefix) && aniPlayer.HasClip(modelPrefix + aniName))
+        if (aniPlayer.HasClip(modelPrefix + aniName))
         {
             return modelPrefix + aniName;
         }
@@ -972,7 +879,7 @@ public class CharaCtl : MonoBehaviour
             {
                 actionCancel = true;
             }
-        }, string.IsNullOrEmpty(pars.tag) ? "atk" : pars.tag));
+        }, pars.tag));
         return box;
     }
 
@@ -1057,7 +964,7 @@ public class CharaCtl : MonoBehaviour
     /// </summary>
     public F CreateNewF(Vector3 force, float damp = 0.9f, bool bind = false, bool converselyX = false)
     {
-        if (force.y > 0 && rigidbody != null && rigidbody.velocity.y < 0)
+        if (force.y > 0 && rigidbody.velocity.y < 0)
         {
             Vector3 velocity = rigidbody.velocity;
             velocity.y = 0;
@@ -1077,10 +984,7 @@ public class CharaCtl : MonoBehaviour
         fLockAni = aniPlayer;
         fLockPlayId = aniPlayer != null ? aniPlayer.playId : 0;
         this.aniPlayer.Sleep(time);
-        if (rigidbody != null)
-        {
-            rigidbody.velocity = Vector3.zero;
-        }
+        rigidbody.velocity = Vector3.zero;
     }
 
     /// <summary>
@@ -1111,14 +1015,14 @@ public class CharaCtl : MonoBehaviour
 
     private void PlayHitClip(string aniName)
     {
-        if (!living || lockAniPlay)
+        if (lockAniPlay)
         {
             return;
         }
         aniPlayer.Play(ModAniName(aniName));
         aimMove.move = false;
         EndActionStatus();
-        if (info.fly && rigidbody != null)
+        if (info.fly)
         {
             rigidbody.useGravity = true;
         }
@@ -1129,10 +1033,7 @@ public class CharaCtl : MonoBehaviour
     /// </summary>
     internal void TakeDamage(CharaCtl attacker, Vector3 point, float damage)
     {
-        if ((object)attacker != null && attacker != this)
-        {
-            lastAttacker = attacker;
-        }
+        lastAttacker = attacker;
         if (damage > 0)
         {
             info.hp -= damage;
@@ -1183,55 +1084,25 @@ public class CharaCtl : MonoBehaviour
     }
 
     /// <summary>
-    /// 死亡：最后的攻击者得到金钱，AI死亡事件，移出列表并销毁
+    /// 死亡：最后的攻击者得到金钱，AI死亡事件，然后销毁（在帧末移出列表）
     /// </summary>
-    public void Death()
+    private void Death()
     {
-        if (dead)
-        {
-            return;
-        }
-        dead = true;
-        living = false;
-        if (lastAttacker != null && lastAttacker != this)
+        isLiving = false;
+        if (lastAttacker != null)
         {
             lastAttacker.info.gold += info.gold;
         }
-        charaList.Remove(this);
-        if (teamManagerCtl != null)
-        {
-            teamManagerCtl.charaList.Remove(this);
-        }
-        if (ai != null)
-        {
-            ai.CallDeathEvent(new EventInfo(null, "", lastAttacker));
-        }
-        End();
+        ai.CallDeathEvent(new EventInfo(null, "", lastAttacker));
         Destroy(gameObject);
-    }
-
-    private void End()
-    {
-        if (ended)
-        {
-            return;
-        }
-        ended = true;
-        if (!ReferenceEquals(ai, null))
-        {
-            ai.CallEnd();
-        }
     }
 
     private void OnDestroy()
     {
-        living = false;
+        isLiving = false;
         charaList.Remove(this);
-        if (teamManagerCtl != null)
-        {
-            teamManagerCtl.charaList.Remove(this);
-        }
-        End();
+        teamManagerCtl.charaList.Remove(this);
+        ai.CallEnd();
     }
 
     #endregion

@@ -16,7 +16,6 @@ public class CharaInfo
     public float hp = 100;
     public float maxHp = 100;
     public float sp = 100;
-    public float maxSp = 100;
 
     /// <summary>
     /// 护盾
@@ -39,7 +38,6 @@ public class CharaInfo
     /// 基础攻击速度
     /// </summary>
     public float baseAtkSpeed = 1;
-    private float setAtkSpeed = -1;
     /// <summary>
     /// 基础移动速度
     /// </summary>
@@ -72,12 +70,12 @@ public class CharaInfo
 
     public float hpRate
     {
-        get { return maxHp > 0 ? Mathf.Clamp01(hp / maxHp) : 0; }
+        get { return Mathf.Clamp01(hp / maxHp); }
     }
 
     public float shieldRate
     {
-        get { return maxShield > 0 ? Mathf.Clamp01(shield / maxShield) : 0; }
+        get { return Mathf.Clamp01(shield / maxShield); }
     }
 
     /// <summary>
@@ -85,16 +83,16 @@ public class CharaInfo
     /// </summary>
     public float defRate
     {
-        get { return def > 0 ? def / (def + 10) : 0; }
+        get { return def / (def + 10); }
     }
 
     /// <summary>
-    /// 攻击速度，未单独设置时为基础攻击速度
+    /// 攻击速度
     /// </summary>
     public float atkSpeed
     {
-        get { return setAtkSpeed >= 0 ? setAtkSpeed : baseAtkSpeed; }
-        set { setAtkSpeed = value; }
+        get { return baseAtkSpeed; }
+        set { baseAtkSpeed = value; }
     }
 
     public float movSpeed

@@ -16,10 +16,7 @@ public class CircleEventCtl : MonoBehaviour
     public static CircleEventCtl Create(float interval, EventInfo tick)
     {
         GameObject obj = new GameObject("CircleEvent");
-        if (GameManager.objRoot != null)
-        {
-            obj.transform.SetParent(GameManager.objRoot, false);
-        }
+        GameManager.SetObjParent(obj.transform, false);
         CircleEventCtl ctl = obj.AddComponent<CircleEventCtl>();
         ctl.interval = interval;
         ctl.tick = tick;
@@ -37,16 +34,7 @@ public class CircleEventCtl : MonoBehaviour
 
     private void Update()
     {
-        if (stopped)
-        {
-            return;
-        }
         timer += Game.WorldDeltaTime();
-        if (interval <= 0f)
-        {
-            tick.Invoke(this);
-            return;
-        }
         while (!stopped && timer >= interval)
         {
             timer -= interval;

@@ -23,7 +23,7 @@ public class ColliderCtl : MonoBehaviour
     /// </summary>
     public EventInfo endFunc;
     /// <summary>
-    /// 碰到地面时调用一次（参数0 碰撞点）
+    /// 碰到场景（地面）时调用（参数0 碰撞点）；由箭矢触发
     /// </summary>
     public EventInfo onCollisionSceneObjEvent;
     /// <summary>
@@ -36,9 +36,9 @@ public class ColliderCtl : MonoBehaviour
     public bool timeReset = false;
     public float sleepTime = 0.1f;
     /// <summary>
-    /// 剩余时间，小于0时一直存在
+    /// 剩余时间
     /// </summary>
-    public float lifeTime = -1;
+    public float lifeTime;
     /// <summary>
     /// 不会碰到的角色
     /// </summary>
@@ -47,8 +47,6 @@ public class ColliderCtl : MonoBehaviour
     private bool waiting = false;
     private int waitPlayId;
     private float pauseTimer = 0;
-    private bool sceneTouched = false;
-    private bool ended = false;
     private readonly Dictionary<CharaCtl, float> touchDic = new Dictionary<CharaCtl, float>();
 
     public Bounds bounds
@@ -107,11 +105,7 @@ public class ColliderCtl : MonoBehaviour
     {
         GameObject obj = new GameObject(name);
         obj.transform.position = center;
-        Transform parent = attach != null ? attach : GameManager.objRoot;
-        if (parent != null)
-        {
-            obj.transform.SetParent(parent, true);
-        }
+        obj.transform.SetParent(attach != null ? attach : GameManager.objRoot, true);
         ColliderCtl box = obj.AddComponent<ColliderCtl>();
         box.size = size;
         return box;
@@ -122,10 +116,6 @@ public class ColliderCtl : MonoBehaviour
     /// </summary>
     internal void Activate()
     {
-        if (!waiting || ended || owner == null)
-        {
-            return;
-        }
         waiting = false;
         Bounds front = owner.GetFrontAtkBounds();
         transform.position = front.center;
@@ -143,15 +133,12 @@ public class ColliderCtl : MonoBehaviour
 
     private void Update()
     {
-        if (ended)
-        {
-            return;
-        }
         if (waiting)
         {
-            if (owner == null || owner.aniPlayer.playId != waitPlayId)
+            //动画换播前未出现
+            if (owner.aniPlayer.playId != waitPlayId)
             {
-                End();
+                Destroy(gameObject);
             }
             return;
         }
@@ -173,35 +160,23 @@ public class ColliderCtl : MonoBehaviour
             }
         }
         Check();
-        if (lifeTime >= 0 && !ended)
+        lifeTime -= dt;
+        if (lifeTime <= 0)
         {
-            lifeTime -= dt;
-            if (lifeTime <= 0)
-            {
-                End();
-            }
+            Destroy(gameObject);
         }
     }
 
     private void Check()
     {
         Bounds box = bounds;
-        if (!sceneTouched && onCollisionSceneObjEvent != null && box.min.y <= 0)
-        {
-            sceneTouched = true;
-            onCollisionSceneObjEvent.Invoke(new Vector3(box.center.x, 0, box.center.z));
-        }
         foreach (CharaCtl target in CharaCtl.charaList.ToArray())
         {
-            if (ended)
-            {
-                return;
-            }
-            if (target == null || target == ignore || touchDic.ContainsKey(target))
+            if (target == ignore || touchDic.ContainsKey(target))
             {
                 continue;
             }
-            if (pars != null ? !CanHit(owner, target, pars) : (!target.isLiving || target.goneState || !target.gameObject.activeInHierarchy))
+            if (pars != null ? !CanHit(owner, target, pars) : !target.touchable)
             {
                 continue;
             }
@@ -227,29 +202,11 @@ public class ColliderCtl : MonoBehaviour
         }
     }
 
-    private void End()
+    private void OnDestroy()
     {
-        if (ended)
-        {
-            return;
-        }
-        ended = true;
         if (endFunc != null)
         {
             endFunc.Invoke(transform.position);
-        }
-        Destroy(gameObject);
-    }
-
-    private void OnDestroy()
-    {
-        if (!ended)
-        {
-            ended = true;
-            if (endFunc != null)
-            {
-                endFunc.Invoke(transform.position);
-            }
         }
     }
 
@@ -258,15 +215,11 @@ public class ColliderCtl : MonoBehaviour
     /// </summary>
     public static bool CanHit(CharaCtl owner, CharaCtl target, CharaCtl.AtkBoxEventParamsInfo pars)
     {
-        if (target == null || !target.isLiving || target.goneState || !target.gameObject.activeInHierarchy)
+        if (!target.touchable || target.specialStatus == CharaCtl.SpecialStatus.Invincible || owner == target)
         {
             return false;
         }
-        if (target.specialStatus == CharaCtl.SpecialStatus.Invincible || ReferenceEquals(owner, target))
-        {
-            return false;
-        }
-        if (!ReferenceEquals(owner, null) && owner.info.team == target.info.team && !pars.canAtkTeammate)
+        if (owner.info.team == target.info.team && !pars.canAtkTeammate)
         {
             return false;
         }
@@ -282,20 +235,17 @@ public class ColliderCtl : MonoBehaviour
         {
             return false;
         }
+        //攻击者可能已死亡（如箭矢），仍按其属性结算
         bool ownerAlive = owner != null;
-        CharaInfo ownerInfo = ReferenceEquals(owner, null) ? null : owner.info;
-        float damage = ownerInfo != null ? Mathf.Max(0, ownerInfo.atk * ownerInfo.atkRate * (1 - target.info.defRate)) : 0;
+        float damage = owner.info.atk * owner.info.atkRate * (1 - target.info.defRate);
 
         //受击者的AI可修改或取消伤害（SetParams(2, 0f)）
         object damageParam = damage;
         EventInfo hitEvent = new EventInfo(null, "", point, owner, damageParam);
-        if (target.ai != null)
-        {
-            target.ai.CallHitEvent(hitEvent);
-        }
+        target.ai.CallHitEvent(hitEvent);
         float newDamage = hitEvent.GetParams<float>(2, true);
-        bool blocked = !ReferenceEquals(hitEvent.param.Length > 2 ? hitEvent.param[2] : null, damageParam) && newDamage <= 0;
-        damage = Mathf.Max(0, newDamage);
+        bool blocked = !ReferenceEquals(hitEvent.param[2], damageParam) && newDamage <= 0;
+        damage = newDamage;
 
         if (!blocked)
         {
@@ -328,7 +278,7 @@ public class ColliderCtl : MonoBehaviour
             if (!superArmor)
             {
                 //硬直：攻击者的硬直时间乘以目标的受控制比例
-                target.ToHitState((ownerInfo != null ? ownerInfo.converselyTime : 0) * target.info.ctlRate);
+                target.ToHitState(owner.info.converselyTime * target.info.ctlRate);
                 if (!target.ground || force.y > 0)
                 {
                     target.PlayHitAir();
@@ -350,7 +300,7 @@ public class ColliderCtl : MonoBehaviour
         }
 
         EventInfo atkEvent = new EventInfo(null, "", point, target, damage);
-        if (ownerAlive && owner.ai != null)
+        if (ownerAlive)
         {
             owner.ai.CallAtkEvent(atkEvent);
             owner.ai.CallAtkEndEvent(atkEvent);
@@ -366,10 +316,7 @@ public class ColliderCtl : MonoBehaviour
                 owner.actionCancel = true;
             }
         }
-        if (target.ai != null)
-        {
-            target.ai.CallHitEndEvent(new EventInfo(null, "", point, owner, damage));
-        }
+        target.ai.CallHitEndEvent(new EventInfo(null, "", point, owner, damage));
         return !blocked;
     }
 }

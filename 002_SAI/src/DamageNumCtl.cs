@@ -11,22 +11,19 @@ public class DamageNumCtl : MonoBehaviour
     /// </summary>
     public float type;
     public string text = "";
-    public float lifeTime = 1f;
 
     private const float riseSpeed = 0.6f;
+    private float lifeTime = 1f;
 
     public static DamageNumCtl Create(Vector3 position, float value, float type, string text)
     {
         GameObject obj = new GameObject("DamageNum");
         obj.transform.position = position;
-        if (GameManager.objRoot != null)
-        {
-            obj.transform.SetParent(GameManager.objRoot, true);
-        }
+        GameManager.SetObjParent(obj.transform);
         DamageNumCtl ctl = obj.AddComponent<DamageNumCtl>();
         ctl.value = value;
         ctl.type = type;
-        ctl.text = text ?? "";
+        ctl.text = text;
         return ctl;
     }
 

@@ -9,10 +9,6 @@ public class EffectCtl : MonoBehaviour
     /// 粒子系统
     /// </summary>
     public ParticleSystem parSys;
-    /// <summary>
-    /// 排序（与角色的order一致）
-    /// </summary>
-    public int order { get; private set; }
 
     //寿命，<=0 为直到被销毁
     private float lifeTime = 1f;
@@ -62,10 +58,7 @@ public class EffectCtl : MonoBehaviour
     private static EffectCtl New(string path)
     {
         GameObject obj = new GameObject(path);
-        if (GameManager.objRoot != null)
-        {
-            obj.transform.SetParent(GameManager.objRoot, false);
-        }
+        GameManager.SetObjParent(obj.transform, false);
         EffectCtl ctl = obj.AddComponent<EffectCtl>();
         ctl.parSys = obj.AddComponent<ParticleSystem>();
         ctl.parSys.Play();
@@ -102,7 +95,6 @@ public class EffectCtl : MonoBehaviour
     /// </summary>
     public EffectCtl OrderBind(int order)
     {
-        this.order = order;
         foreach (Renderer render in GetComponentsInChildren<Renderer>())
         {
             render.sortingOrder = order;
@@ -115,10 +107,6 @@ public class EffectCtl : MonoBehaviour
     /// </summary>
     public ColliderCtl AddAtkBoxEvent(CharaCtl.AtkBoxEventParamsInfo pars, CharaCtl owner)
     {
-        if (lifeTime > 0f)
-        {
-            lifeTime = Mathf.Max(lifeTime, timer + pars.boxTime);
-        }
         return ColliderCtl.CreateAtkBox(owner, pars, transform.position, transform.lossyScale, attach: transform);
     }
 

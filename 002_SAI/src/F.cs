@@ -67,10 +67,6 @@ public class F : MonoBehaviour
     /// </summary>
     public static void RemoveAllF(Transform transform, bool stopVelocity = false)
     {
-        if (transform == null)
-        {
-            return;
-        }
         List<F> list;
         if (fDic.TryGetValue(transform.gameObject, out list))
         {
@@ -81,11 +77,7 @@ public class F : MonoBehaviour
         }
         if (stopVelocity)
         {
-            Rigidbody rigidbody = transform.GetComponent<Rigidbody>();
-            if (rigidbody != null)
-            {
-                rigidbody.velocity = Vector3.zero;
-            }
+            transform.GetComponent<Rigidbody>().velocity = Vector3.zero;
         }
     }
 
@@ -95,7 +87,7 @@ public class F : MonoBehaviour
     public static List<F> GetFList(GameObject obj)
     {
         List<F> list;
-        if (obj != null && fDic.TryGetValue(obj, out list))
+        if (fDic.TryGetValue(obj, out list))
         {
             return new List<F>(list);
         }
@@ -141,12 +133,9 @@ public class F : MonoBehaviour
         }
     }
 
+    //立即离开力表；组件在帧末销毁
     private void Remove()
     {
-        if (removed)
-        {
-            return;
-        }
         removed = true;
         Unlist();
         Destroy(this);
@@ -155,7 +144,7 @@ public class F : MonoBehaviour
     private void Unlist()
     {
         List<F> list;
-        if ((object)gameObject != null && fDic.TryGetValue(gameObject, out list))
+        if (fDic.TryGetValue(gameObject, out list))
         {
             list.Remove(this);
             if (list.Count == 0)
@@ -167,7 +156,6 @@ public class F : MonoBehaviour
 
     private void OnDestroy()
     {
-        removed = true;
         Unlist();
     }
 }

@@ -20,10 +20,7 @@ public class FluidTriggerCtl : MonoBehaviour
     public static FluidTriggerCtl Create(string name, Vector3 pos, float size, EventInfo onTouch)
     {
         GameObject obj = new GameObject(name);
-        if (GameManager.objRoot != null)
-        {
-            obj.transform.SetParent(GameManager.objRoot, false);
-        }
+        GameManager.SetObjParent(obj.transform, false);
         obj.transform.position = pos;
         FluidTriggerCtl ctl = obj.AddComponent<FluidTriggerCtl>();
         ctl.box = obj.AddComponent<BoxCollider>();
@@ -43,7 +40,7 @@ public class FluidTriggerCtl : MonoBehaviour
             return;
         }
         touchTimer -= dt;
-        if (touchTimer > 0f || onTouch == null)
+        if (touchTimer > 0f)
         {
             return;
         }
@@ -51,7 +48,7 @@ public class FluidTriggerCtl : MonoBehaviour
         Bounds bounds = box.bounds;
         foreach (CharaCtl target in CharaCtl.charaList.ToArray())
         {
-            if (target == null || !target.isLiving || target.goneState)
+            if (!target.touchable)
             {
                 continue;
             }

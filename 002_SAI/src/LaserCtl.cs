@@ -26,10 +26,7 @@ public class LaserCtl : MonoBehaviour
     public static LaserCtl Create(string laser, string particle, Vector3 from, Vector3 to, EventInfo onHit)
     {
         GameObject obj = new GameObject(laser);
-        if (GameManager.objRoot != null)
-        {
-            obj.transform.SetParent(GameManager.objRoot, false);
-        }
+        GameManager.SetObjParent(obj.transform, false);
         obj.transform.position = from;
         LaserCtl ctl = obj.AddComponent<LaserCtl>();
         GameObject par = new GameObject(particle);
@@ -59,14 +56,14 @@ public class LaserCtl : MonoBehaviour
     private void Update()
     {
         hitTimer -= Game.WorldDeltaTime();
-        if (hitTimer > 0f || onHit == null)
+        if (hitTimer > 0f)
         {
             return;
         }
         hitTimer += hitInterval;
         foreach (CharaCtl target in CharaCtl.charaList.ToArray())
         {
-            if (target == null || !target.isLiving || target.goneState)
+            if (!target.touchable)
             {
                 continue;
             }

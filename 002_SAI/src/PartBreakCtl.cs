@@ -20,10 +20,7 @@ public class PartBreakCtl : MonoBehaviour
     public static PartBreakCtl Create(Vector3 pos, Sprite sprite)
     {
         GameObject obj = new GameObject("PartBreak");
-        if (GameManager.objRoot != null)
-        {
-            obj.transform.SetParent(GameManager.objRoot, false);
-        }
+        GameManager.SetObjParent(obj.transform, false);
         obj.transform.position = pos;
         obj.AddComponent<SpriteRenderer>().sprite = sprite;
         return obj.AddComponent<PartBreakCtl>();

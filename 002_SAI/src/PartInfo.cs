@@ -7,21 +7,16 @@ public class PartInfo
 {
     public string name;
     public SpriteRenderer render;
-    /// <summary>
-    /// 朝右时的本地位置
-    /// </summary>
-    public Vector3 orgLocalPosition;
 
     public PartInfo(SpriteRenderer render)
     {
         this.render = render;
         name = render.gameObject.name;
-        orgLocalPosition = render.transform.localPosition;
     }
 
     public Transform transform
     {
-        get { return render != null ? render.transform : null; }
+        get { return render.transform; }
     }
 
     /// <summary>
@@ -29,13 +24,6 @@ public class PartInfo
     /// </summary>
     public void Face(int faceRate)
     {
-        if (render == null)
-        {
-            return;
-        }
-        Vector3 pos = orgLocalPosition;
-        pos.x *= faceRate;
-        render.transform.localPosition = pos;
         render.flipX = faceRate < 0;
     }
 }

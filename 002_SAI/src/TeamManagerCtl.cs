@@ -19,32 +19,13 @@ public class TeamManagerCtl
     /// </summary>
     public CharaCtl CreateChara(Vector3 pos, string charaName, bool aiControl = true)
     {
-        GameObject prefab = Resources.Load<GameObject>("Chara/" + charaName);
-        if (prefab == null)
-        {
-            Debug.LogError("TeamManagerCtl: no chara prefab Chara/" + charaName);
-            return null;
-        }
-        GameObject obj = Object.Instantiate(prefab);
-        obj.name = charaName;
-        if (GameManager.objRoot != null)
-        {
-            obj.transform.SetParent(GameManager.objRoot, false);
-        }
+        GameObject obj = Object.Instantiate(Resources.Load<GameObject>("Chara/" + charaName));
+        GameManager.SetObjParent(obj.transform, false);
         obj.transform.position = pos;
         CharaCtl chara = obj.GetComponent<CharaCtl>();
-        if (chara == null)
-        {
-            Debug.LogError("TeamManagerCtl: prefab Chara/" + charaName + " has no CharaCtl");
-            Object.Destroy(obj);
-            return null;
-        }
         chara.info.team = team;
         chara.teamManagerCtl = this;
-        if (chara.ai != null)
-        {
-            chara.ai.aiControl = aiControl;
-        }
+        chara.ai.aiControl = aiControl;
         charaList.Add(chara);
         return chara;
     }
@@ -54,12 +35,9 @@ public class TeamManagerCtl
     /// </summary>
     public void Clear()
     {
-        foreach (CharaCtl chara in charaList.ToArray())
+        foreach (CharaCtl chara in charaList)
         {
-            if (chara != null)
-            {
-                Object.Destroy(chara.gameObject);
-            }
+            Object.Destroy(chara.gameObject);
         }
         charaList.Clear();
     }

@@ -21,12 +21,4 @@ public class BroadcastFind : MonoBehaviour
     {
         Destroy(gameObject);
     }
-
-    void OnDestroy()
-    {
-        if (instance == this)
-        {
-            instance = null;
-        }
-    }
 }

@@ -9,13 +9,9 @@ public class NetClient
     /// <summary>Invoked (param: this client) when the connection ends.</summary>
     public EventInfo disconnectedEvent;
 
-    public bool connected { get; private set; }
-
     /// <summary>Ends the connection.</summary>
     public void Close()
     {
-        if (!connected) return;
-        connected = false;
         if (disconnectedEvent != null)
         {
             disconnectedEvent.Invoke(this);

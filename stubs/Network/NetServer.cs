@@ -9,13 +9,9 @@ public class NetServer
     /// <summary>Invoked (param: this server) when the server stops.</summary>
     public EventInfo disconnectedEvent;
 
-    public bool listening { get; private set; }
-
     /// <summary>Stops the server.</summary>
     public void Close()
     {
-        if (!listening) return;
-        listening = false;
         if (disconnectedEvent != null)
         {
             disconnectedEvent.Invoke(this);

@@ -6,18 +6,13 @@ namespace UnityEngine
 {
     public static class Application
     {
-        /// <summary>The save folder: env GAME_DATA_PATH, else LocalApplicationData/SGame. Made if missing.</summary>
+        /// <summary>The save folder: env GAME_DATA_PATH, else LocalApplicationData/SGame.</summary>
         public static string persistentDataPath
         {
             get
             {
-                string path = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-                if (string.IsNullOrEmpty(path))
-                {
-                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SGame");
-                }
-                Directory.CreateDirectory(path);
-                return path;
+                return Environment.GetEnvironmentVariable("GAME_DATA_PATH")
+                    ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SGame");
             }
         }
     }

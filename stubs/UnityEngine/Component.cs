@@ -25,41 +25,24 @@ namespace UnityEngine
             return gameObject.GetComponents<T>();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return gameObject.GetComponentInChildren<T>();
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return gameObject.GetComponentsInChildren<T>();
         }
     }
 
-    /// <summary>A component that can be switched on and off; switching a live one sends OnEnable/OnDisable.</summary>
+    /// <summary>A component that can be switched off: it then gets no Start, Update or LateUpdate.</summary>
     public class Behaviour : Component
     {
-        bool isEnabled = true;
         internal bool awoken;
         internal bool started;
-        /// <summary>OnEnable was the last of OnEnable/OnDisable sent.</summary>
-        internal bool enabledNotified;
 
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set
-            {
-                if (isEnabled == value) return;
-                isEnabled = value;
-                if (!destroyed && awoken && gameObject.activeNotified) Engine.NotifyEnabled(this, value);
-            }
-        }
+        public bool enabled { get; set; } = true;
 
-        internal bool isActiveAndEnabled { get { return isEnabled && !destroyed && gameObject.activeInHierarchy; } }
+        internal bool isActiveAndEnabled { get { return enabled && !destroyed && gameObject.activeInHierarchy; } }
     }
 
-    /// <summary>Game scripts. Awake, Start, Update, LateUpdate, OnEnable, OnDisable and OnDestroy are found by name.</summary>
+    /// <summary>Game scripts. Awake, Start, Update, LateUpdate and OnDestroy are found by name.</summary>
     public class MonoBehaviour : Behaviour
     {
     }

@@ -6,11 +6,6 @@ namespace UnityEngine
     /// <summary>The console: everything goes to stderr.</summary>
     public static class Debug
     {
-        public static void Log(object message)
-        {
-            Console.Error.WriteLine(message);
-        }
-
         public static void LogWarning(object message)
         {
             Console.Error.WriteLine("Warning: " + message);

@@ -19,8 +19,6 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by game messages since the last Reset (also printed to stderr).</summary>
         public static readonly List<Exception> errors = new List<Exception>();
 
-        public static int frameCount { get { return Time.frameCount; } }
-
         /// <summary>One frame: time, input, Start, Update, LateUpdate, physics, then the deferred destroys.</summary>
         public static void Step(float dt = 1f / 60f)
         {
@@ -43,7 +41,7 @@ namespace UnityEngine
             RunDestroys(false);
         }
 
-        /// <summary>Destroys everything (OnDisable/OnDestroy run) and resets Time, Input and the loaded resources.</summary>
+        /// <summary>Destroys everything (OnDestroy runs) and resets Time and Input.</summary>
         public static void Reset()
         {
             for (int round = 0; round < 10 && objects.Count > 0; round++)
@@ -59,7 +57,6 @@ namespace UnityEngine
             destroyQueue.Clear();
             Time.Reset();
             Input.Reset();
-            Resources.ClearCache();
             errors.Clear();
         }
 
@@ -94,11 +91,11 @@ namespace UnityEngine
             return found;
         }
 
-        /// <summary>Sends a message; false when the behaviour has no such method.</summary>
-        internal static bool Call(MonoBehaviour b, string message)
+        /// <summary>Sends a message, if the behaviour has such a method.</summary>
+        internal static void Call(MonoBehaviour b, string message)
         {
             MethodInfo method = FindMessage(b.GetType(), message);
-            if (method == null) return false;
+            if (method == null) return;
             try
             {
                 method.Invoke(b, null);
@@ -109,41 +106,26 @@ namespace UnityEngine
                 errors.Add(inner);
                 Debug.LogError(b.GetType().Name + "." + message + ": " + inner);
             }
-            return true;
         }
 
-        /// <summary>Awake (once) then OnEnable, for a behaviour whose object has become active.</summary>
+        /// <summary>Awake, once, for a behaviour whose object has become active.</summary>
         internal static void Wake(Behaviour b)
         {
-            if (!b.awoken)
-            {
-                b.awoken = true;
-                if (b is MonoBehaviour mb) Call(mb, "Awake");
-            }
-            if (b.enabled && !b.destroyed && b.gameObject.activeNotified) NotifyEnabled(b, true);
+            if (b.awoken) return;
+            b.awoken = true;
+            if (b is MonoBehaviour mb) Call(mb, "Awake");
         }
 
-        internal static void NotifyEnabled(Behaviour b, bool on)
-        {
-            if (b.enabledNotified == on) return;
-            b.enabledNotified = on;
-            if (b is MonoBehaviour mb) Call(mb, on ? "OnEnable" : "OnDisable");
-        }
-
-        /// <summary>Announces changes of activeInHierarchy in this subtree: Awake/OnEnable or OnDisable.</summary>
+        /// <summary>Wakes the behaviours in this subtree whose objects have become active.</summary>
         internal static void RefreshActive(GameObject go)
         {
             if (go.isAsset || go.destroyed) return;
-            bool now = go.activeInHierarchy;
-            if (now != go.activeNotified)
+            go.activeNotified = go.activeInHierarchy;
+            if (go.activeNotified)
             {
-                go.activeNotified = now;
                 foreach (Component c in go.components.ToArray())
                 {
-                    if (go.activeNotified != now) break;
-                    if (!(c is Behaviour b) || b.destroyed) continue;
-                    if (now) Wake(b);
-                    else NotifyEnabled(b, false);
+                    if (c is Behaviour b && !b.destroyed) Wake(b);
                 }
             }
             foreach (Transform child in go.transform.children.ToArray()) RefreshActive(child.gameObject);
@@ -151,23 +133,13 @@ namespace UnityEngine
 
         internal static void QueueDestroy(Object obj, float delay)
         {
-            if (obj is GameObject go && go.isAsset || obj is Component c && c.gameObject != null && c.gameObject.isAsset)
-            {
-                Debug.LogError("Destroying assets is not permitted: " + obj.name);
-                return;
-            }
-            if (obj is Transform)
-            {
-                Debug.LogError("Destroying a Transform is not permitted: destroy its GameObject");
-                return;
-            }
             destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
         }
 
         /// <summary>Destroys what is due (all when everything); destroys queued by OnDestroy run in the same pass.</summary>
         static void RunDestroys(bool everything)
         {
-            for (int round = 0; round < 100; round++)
+            while (true)
             {
                 List<Object> due = new List<Object>();
                 destroyQueue.RemoveAll(item =>
@@ -204,24 +176,19 @@ namespace UnityEngine
                 }
                 go.transform.SetParentRaw(null);
             }
-            else if (obj is Component comp)
+            else
             {
+                Component comp = (Component)obj;
                 if (comp is Behaviour b) Retire(b);
                 comp.destroyed = true;
                 comp.gameObject.components.Remove(comp);
             }
-            else
-            {
-                obj.destroyed = true;
-            }
         }
 
-        /// <summary>OnDisable if it was enabled, then OnDestroy if it ever woke.</summary>
+        /// <summary>OnDestroy if it ever woke.</summary>
         static void Retire(Behaviour b)
         {
-            if (b.destroyed) return;
-            NotifyEnabled(b, false);
-            if (b.awoken && b is MonoBehaviour mb) Call(mb, "OnDestroy");
+            if (!b.destroyed && b.awoken && b is MonoBehaviour mb) Call(mb, "OnDestroy");
         }
 
         static void CollectTree(GameObject go, List<GameObject> tree)

@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         bool active = true;
-        /// <summary>activeInHierarchy as last announced to the behaviours (Awake/OnEnable/OnDisable).</summary>
+        /// <summary>activeInHierarchy as last announced to the behaviours (Awake).</summary>
         internal bool activeNotified;
         /// <summary>Part of a loaded prefab: never runs, never found.</summary>
         internal bool isAsset;
@@ -16,7 +16,6 @@ namespace UnityEngine
         internal Prefab prefab;
 
         public Transform transform { get; internal set; }
-        public string tag { get; set; } = "Untagged";
 
         public GameObject(string name) : this(name, false, false)
         {
@@ -112,20 +111,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        /// <summary>Self first, then children depth first; active objects only (like Unity).</summary>
-        public T GetComponentInChildren<T>()
-        {
-            if (!activeInHierarchy) return default(T);
-            T own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (Transform child in transform.children)
-            {
-                T found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return default(T);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             List<T> list = new List<T>();
@@ -140,16 +125,13 @@ namespace UnityEngine
             foreach (Transform child in transform.children) child.gameObject.CollectInChildren(list);
         }
 
-        /// <summary>Calls the method of that name (no parameters, any access) on every behaviour of an active object.</summary>
+        /// <summary>Calls the method of that name (no parameters, any access) on every behaviour of the object.</summary>
         public void SendMessage(string methodName)
         {
-            if (!activeInHierarchy) return;
-            bool received = false;
             foreach (Component c in components.ToArray())
             {
-                if (c is MonoBehaviour b && !b.destroyed && Engine.Call(b, methodName)) received = true;
+                if (c is MonoBehaviour b && !b.destroyed) Engine.Call(b, methodName);
             }
-            if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
     }
 }

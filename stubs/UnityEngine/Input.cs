@@ -27,23 +27,6 @@ namespace UnityEngine
             return held.Contains(key) && !heldBefore.Contains(key);
         }
 
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return !held.Contains(key) && heldBefore.Contains(key);
-        }
-
-        public static bool anyKeyDown
-        {
-            get
-            {
-                foreach (KeyCode key in held)
-                {
-                    if (!heldBefore.Contains(key)) return true;
-                }
-                return false;
-            }
-        }
-
         internal static void NextFrame()
         {
             heldBefore = held;

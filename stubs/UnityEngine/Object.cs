@@ -1,5 +1,4 @@
 // Part of the plain stand-in for the Unity engine (Unity is not on these machines).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,28 +22,16 @@ namespace UnityEngine
             Engine.QueueDestroy(obj, delay);
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Prefab.Clone(original);
-        }
-
+        /// <summary>Builds a new tree from a prefab loaded by Resources.Load.</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Prefab.Clone(original);
+            return (T)(Object)(original as GameObject).prefab.Build(false);
         }
 
         /// <summary>Live objects of type T on active GameObjects, in creation order.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             List<T> found = new List<T>();
-            if (typeof(GameObject).IsAssignableFrom(typeof(T)))
-            {
-                foreach (GameObject go in Engine.objects)
-                {
-                    if (!go.destroyed && go.activeInHierarchy) found.Add(go as T);
-                }
-                return found.ToArray();
-            }
             foreach (Component c in Engine.components)
             {
                 if (c is T t && !c.destroyed && c.gameObject.activeInHierarchy) found.Add(t);

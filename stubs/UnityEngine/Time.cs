@@ -9,7 +9,7 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get { return 0.02f; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
@@ -25,7 +25,6 @@ namespace UnityEngine
         {
             deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
             timeScale = 1f;
-            fixedDeltaTime = 0.02f;
             frameCount = 0;
         }
     }

@@ -13,7 +13,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        internal Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
         internal Transform()
@@ -37,30 +37,14 @@ namespace UnityEngine
             set { localRotation = parentTrs is null ? value : Quaternion.Multiply(Quaternion.Inverse(parentTrs.rotation), value); }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         /// <summary>Setting it keeps the world position, rotation and scale, like Unity.</summary>
         public Transform parent { get { return parentTrs; } set { SetParent(value, true); } }
 
-        public Transform root { get { return parentTrs is null ? this : parentTrs.root; } }
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
-            for (Transform p = newParent; !(p is null); p = p.parentTrs)
-            {
-                if (ReferenceEquals(p, this))
-                {
-                    Debug.LogError("SetParent: " + name + " cannot become a child of its own child");
-                    return;
-                }
-            }
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             SetParentRaw(newParent);
@@ -115,11 +99,6 @@ namespace UnityEngine
                 current = next;
             }
             return current;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToArray()) child.SetParent(null, true);
         }
 
         static Vector3 Divide(Vector3 a, Vector3 b)

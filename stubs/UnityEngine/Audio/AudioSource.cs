@@ -1,6 +1,4 @@
 // Part of the plain stand-in for the Unity engine (Unity is not on these machines).
-using System;
-
 namespace UnityEngine
 {
     /// <summary>Plays nothing audible: it is playing for the clip's length (unscaled time, divided by pitch).</summary>
@@ -16,8 +14,7 @@ namespace UnityEngine
 
         public void Play()
         {
-            if (clip is null) return;
-            endTime = Time.unscaledTime + clip.length / Math.Max(Math.Abs(pitch), 0.01f);
+            endTime = Time.unscaledTime + clip.length / pitch;
         }
     }
 }

@@ -1,6 +1,5 @@
 // Part of the plain stand-in for the Unity engine (Unity is not on these machines).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -22,18 +21,13 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
-        public static Quaternion Euler(float x, float y, float z)
+        internal static Quaternion Euler(Vector3 euler)
         {
             float h = Mathf.Deg2Rad * 0.5f;
-            Quaternion qx = new Quaternion(Mathf.Sin(x * h), 0, 0, Mathf.Cos(x * h));
-            Quaternion qy = new Quaternion(0, Mathf.Sin(y * h), 0, Mathf.Cos(y * h));
-            Quaternion qz = new Quaternion(0, 0, Mathf.Sin(z * h), Mathf.Cos(z * h));
+            Quaternion qx = new Quaternion(Mathf.Sin(euler.x * h), 0, 0, Mathf.Cos(euler.x * h));
+            Quaternion qy = new Quaternion(0, Mathf.Sin(euler.y * h), 0, Mathf.Cos(euler.y * h));
+            Quaternion qz = new Quaternion(0, 0, Mathf.Sin(euler.z * h), Mathf.Cos(euler.z * h));
             return Multiply(Multiply(qy, qx), qz);
-        }
-
-        public static Quaternion Euler(Vector3 euler)
-        {
-            return Euler(euler.x, euler.y, euler.z);
         }
 
         /// <summary>Angles in [0, 360).</summary>
@@ -57,7 +51,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap(float degrees)
@@ -78,11 +71,6 @@ namespace UnityEngine
         internal static Quaternion Inverse(Quaternion q)
         {
             return new Quaternion(-q.x, -q.y, -q.z, q.w);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
         }
     }
 }

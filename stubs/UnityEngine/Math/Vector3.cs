@@ -24,7 +24,6 @@ namespace UnityEngine
         public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
         public static Vector3 right { get { return new Vector3(1, 0, 0); } }
         public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-        public static Vector3 back { get { return new Vector3(0, 0, -1); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
@@ -38,35 +37,10 @@ namespace UnityEngine
             }
         }
 
-        public void Normalize()
-        {
-            this = normalized;
-        }
-
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-        public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-        public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
-
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 d = target - current;
-            float m = d.magnitude;
-            return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
-        }
-
-        public static float Angle(Vector3 from, Vector3 to)
-        {
-            float den = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            return den < 1e-15f ? 0f : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
-        }
-
-        public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
-        {
-            return v.sqrMagnitude > maxLength * maxLength ? v.normalized * maxLength : v;
-        }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }

@@ -9,7 +9,6 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
-        public float mass { get; set; } = 1f;
 
         internal void Simulate(float dt)
         {

@@ -5,6 +5,5 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 }
