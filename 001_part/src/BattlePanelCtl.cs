@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// 战斗面板：单机战斗，两支队伍、关卡根节点，创建玩家角色及其武器、装备、饰品与背包
@@ -11,8 +10,6 @@ public class BattlePanelCtl : PanelCtl
     public static BattlePanelCtl lastBattlePanel;
     /// <summary>Difficulty factor of the AIs.</summary>
     public static float difficultyLevelRate = 1;
-
-    public Text hintLabel;
 
     public TeamManagerCtl team1;
     public TeamManagerCtl team2;
@@ -120,14 +117,6 @@ public class BattlePanelCtl : PanelCtl
         chara.WearEquipRecall(wepon);
         chara.info.hp = chara.info.maxHp;
         chara.info.shield = chara.info.maxShield;
-    }
-
-    /// <summary>Shows player 1's Menu and Backpack keys (they may be rebound).</summary>
-    void Update()
-    {
-        LanguageInfo uiInfo = GameManager.languagePack.uiInfo;
-        hintLabel.text = uiInfo.Get("MenuKey") + ": " + GameManager.player1Ctl.GetKeyCode(KeyEnum.Menu)
-            + "  " + uiInfo.Get("BackpackKey") + ": " + GameManager.player1Ctl.GetKeyCode(KeyEnum.Backpack);
     }
 
     /// <summary>Ends the battle: destroys the charas of both teams, the level and this panel.</summary>

@@ -11,7 +11,6 @@ public class GameManager : MonoBehaviour
         None,
         Standalone,
         Server,
-        Client,
     }
 
     public enum GameState

@@ -3,12 +3,10 @@
 /// </summary>
 public class KVInfo
 {
-    public string key;
     public string value;
 
-    public KVInfo(string key, string value)
+    public KVInfo(string value)
     {
-        this.key = key;
         this.value = value;
     }
 }

@@ -9,7 +9,7 @@ public class LanguageInfo
 
     public void Add(string key, string value)
     {
-        kvInfoDic[key] = new KVInfo(key, value);
+        kvInfoDic[key] = new KVInfo(value);
     }
 
     /// <summary>The text of key, or the key itself when the pack has none.</summary>

@@ -6,12 +6,10 @@ using UnityEngine.UI;
 /// </summary>
 public class TitlePanelCtl : PanelCtl
 {
-    public Text titleLabel;
     public Text startBtnLabel;
 
     public override void OnAwake()
     {
-        titleLabel.text = GameManager.languagePack.uiInfo.Get("Title");
         startBtnLabel.text = GameManager.languagePack.uiInfo.Get("StartBtn");
     }
 

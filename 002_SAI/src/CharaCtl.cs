@@ -1046,7 +1046,7 @@ public class CharaCtl : MonoBehaviour
     /// </summary>
     public DamageNumCtl CreateDamageNumCtl(Vector3 position, float value, float type, string text)
     {
-        return DamageNumCtl.Create(position, value, type, text);
+        return DamageNumCtl.Create(position, value);
     }
 
     /// <summary>

@@ -6,24 +6,17 @@ using UnityEngine;
 public class DamageNumCtl : MonoBehaviour
 {
     public float value;
-    /// <summary>
-    /// 数字类型（0 受到伤害，1 其他伤害）
-    /// </summary>
-    public float type;
-    public string text = "";
 
     private const float riseSpeed = 0.6f;
     private float lifeTime = 1f;
 
-    public static DamageNumCtl Create(Vector3 position, float value, float type, string text)
+    public static DamageNumCtl Create(Vector3 position, float value)
     {
         GameObject obj = new GameObject("DamageNum");
         obj.transform.position = position;
         GameManager.SetObjParent(obj.transform);
         DamageNumCtl ctl = obj.AddComponent<DamageNumCtl>();
         ctl.value = value;
-        ctl.type = type;
-        ctl.text = text;
         return ctl;
     }
 

@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// 对象池：列表中的对象与其权重字段名
+/// 对象池：AIMain以动作列表与权重字段名建池，动作由AIMain按权重抽取
 /// </summary>
 public class ObjectPool<T>
 {
-    public List<T> list;
-    public string weightField;
-
-    public ObjectPool(List<T> list, string weightField)
+    public ObjectPool(List<T> items, string weightName)
     {
-        this.list = list;
-        this.weightField = weightField;
     }
 }

@@ -6,11 +6,8 @@
 /// </summary>
 public class UdpCommunicator
 {
-    public bool open { get; private set; }
-
     /// <summary>Stops the LAN communication.</summary>
     public void Close()
     {
-        open = false;
     }
 }

@@ -10,9 +10,9 @@ namespace UnityEngine
 {
     /// <summary>
     /// The plainest prefab: a text file, one object a line: its path under the root ("/" = the root, named
-    /// after the file), its component type names (simple or full), then "field=child/path" (a public field or
-    /// property of that line's components gets the object or component of its type found at child/path from
-    /// that line's object) or "field=@value" (a literal), and "inactive". '#' starts a comment line.
+    /// after the file), its component type names (simple or full), then "field=child/path" (a public field of
+    /// that line's components gets the component of its type found at child/path from that line's object)
+    /// or "field=@value" (a literal), and "inactive". '#' starts a comment line.
     /// </summary>
     internal sealed class Prefab
     {
@@ -92,20 +92,11 @@ namespace UnityEngine
             foreach (Component c in go.components)
             {
                 FieldInfo fi = c.GetType().GetField(field, flags);
-                PropertyInfo pi = fi == null ? c.GetType().GetProperty(field, flags) : null;
-                if (fi == null && pi == null) continue;
-                Type type = fi != null ? fi.FieldType : pi.PropertyType;
-                object v = value.StartsWith("@") ? Convert.ChangeType(value.Substring(1), type, CultureInfo.InvariantCulture) : Target(go, value, type);
-                if (fi != null) fi.SetValue(c, v);
-                else pi.SetValue(c, v);
+                if (fi == null) continue;
+                object v = value.StartsWith("@") ? Convert.ChangeType(value.Substring(1), fi.FieldType, CultureInfo.InvariantCulture) : go.transform.Find(value).GetComponent(fi.FieldType);
+                fi.SetValue(c, v);
                 return;
             }
-        }
-
-        static object Target(GameObject go, string path, Type type)
-        {
-            Transform at = go.transform.Find(path);
-            return type == typeof(GameObject) ? at.gameObject : at.GetComponent(type);
         }
 
         /// <summary>The component type named so (full or simple name) in the assemblies that use the engine.</summary>

@@ -1,10 +1,9 @@
 // Part of the plain stand-in for the Unity engine (Unity is not on these machines).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Vector2 : IEquatable<Vector2>
+    public struct Vector2
     {
         public float x;
         public float y;
@@ -25,14 +24,5 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-        public bool Equals(Vector2 other) { return x == other.x && y == other.y; }
-        public override bool Equals(object other) { return other is Vector2 v && Equals(v); }
-        public override int GetHashCode() { return HashCode.Combine(x, y); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
-        }
     }
 }

@@ -1,6 +1,5 @@
 // Part of the plain stand-in for the Unity engine (Unity is not on these machines).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -54,10 +53,5 @@ namespace UnityEngine
         public bool Equals(Vector3 other) { return x == other.x && y == other.y && z == other.z; }
         public override bool Equals(object other) { return other is Vector3 v && Equals(v); }
         public override int GetHashCode() { return HashCode.Combine(x, y, z); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
-        }
     }
 }
