@@ -6,22 +6,31 @@ using UnityEngine;
 /// </summary>
 public class BackpackUICtl : MonoBehaviour
 {
-    /// <summary>Colours of the first icon on the open ring: viewing equipment / items.</summary>
+    /// <summary>
+    /// 展开时首个图标的颜色：看装备/物品
+    /// </summary>
     public static Color color1 = new Color(0.25f, 0.63f, 1f, 1f);
     public static Color color2 = new Color(1f, 0.75f, 0.25f, 1f);
 
-    /// <summary>The icons, in ring order.</summary>
+    /// <summary>
+    /// 图标，按环上顺序
+    /// </summary>
     public List<ItemUICtl> itemList = new List<ItemUICtl>();
-    /// <summary>The ring's radius.</summary>
+    /// <summary>
+    /// 环的半径
+    /// </summary>
     public float distance = 60;
-    /// <summary>The ring shows equipment rather than items (first icon colour).</summary>
+    /// <summary>
+    /// 环上是装备而非物品（决定首个图标颜色）
+    /// </summary>
     public bool viewEquipState;
-    /// <summary>Whose backpack: its controler's Backpack key opens and closes the ring.</summary>
+    /// <summary>
+    /// 背包的主人：其controler的背包键开关环
+    /// </summary>
     public CharaCtl chara;
 
     bool zoomState;
 
-    /// <summary>Instantiates the Backpack UI prefab for chara.</summary>
     public static BackpackUICtl Create(CharaCtl chara)
     {
         BackpackUICtl backpackCtl = Game.Instantiate<BackpackUICtl>(Game.UIObj("Backpack"));
@@ -29,7 +38,9 @@ public class BackpackUICtl : MonoBehaviour
         return backpackCtl;
     }
 
-    /// <summary>The Backpack key opens the ring (every icon moves out onto it) or closes it (back to the centre).</summary>
+    /// <summary>
+    /// 背包键展开环（图标都移到环上）或收回中心
+    /// </summary>
     void Update()
     {
         if (chara.actionLock) return;

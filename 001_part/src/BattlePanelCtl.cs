@@ -6,14 +6,17 @@ using UnityEngine;
 /// </summary>
 public class BattlePanelCtl : PanelCtl
 {
-    /// <summary>The battle now open.</summary>
     public static BattlePanelCtl lastBattlePanel;
-    /// <summary>Difficulty factor of the AIs.</summary>
+    /// <summary>
+    /// AI的难度系数
+    /// </summary>
     public static float difficultyLevelRate = 1;
 
     public TeamManagerCtl team1;
     public TeamManagerCtl team2;
-    /// <summary>The level root the battle takes place in.</summary>
+    /// <summary>
+    /// 战斗所在的关卡根节点
+    /// </summary>
     public SceneCtl sceneCtl;
 
     public static BattlePanelCtl Create()
@@ -40,7 +43,9 @@ public class BattlePanelCtl : PanelCtl
         return team == 1 ? team1 : team2;
     }
 
-    /// <summary>The player's chara on team 1, driven by player1Ctl, with its HUD, backpack and starting kit.</summary>
+    /// <summary>
+    /// 队伍1的玩家角色，由player1Ctl操控，带HUD、背包与初始物品
+    /// </summary>
     void CreatePlayer()
     {
         CharaCtl chara = team1.CreateChara(Vector3.zero, "Chara", false);
@@ -79,11 +84,13 @@ public class BattlePanelCtl : PanelCtl
 
         GameManager.myChara = chara;
         GameManager.instance.cameraLockCtl.AddBind(chara.transform);
-        // worn next frame, after its AI's Start has set its base stats
+        //下一帧再穿戴，待其AI的Start设好基础属性
         GameManager.AddTask(0, new EventInfo(e => WearKit(chara)));
     }
 
-    /// <summary>Resources/Item/StartKit.txt: one item a line, "name [count]" (weapons in slot order).</summary>
+    /// <summary>
+    /// Resources/Item/StartKit.txt：每行一件"名称 [数量]"（武器按栏位顺序）
+    /// </summary>
     static List<ItemInfo> LoadStartKit()
     {
         List<ItemInfo> kit = new List<ItemInfo>();
@@ -97,7 +104,9 @@ public class BattlePanelCtl : PanelCtl
         return kit;
     }
 
-    /// <summary>Wears weapon 0, the equipment and the ornaments; a fresh chara starts with full bars.</summary>
+    /// <summary>
+    /// 穿戴0号武器、装备与饰品；新角色生命与护盾全满
+    /// </summary>
     static void WearKit(CharaCtl chara)
     {
         foreach (CharaCtl.EquipInfo equipInfo in chara.equipList)
@@ -119,7 +128,9 @@ public class BattlePanelCtl : PanelCtl
         chara.info.shield = chara.info.maxShield;
     }
 
-    /// <summary>Ends the battle: destroys the charas of both teams, the level and this panel.</summary>
+    /// <summary>
+    /// 结束战斗：销毁两队角色、关卡与本面板
+    /// </summary>
     public void CallDestroy()
     {
         team1.Clear();

@@ -6,16 +6,26 @@ using UnityEngine;
 /// </summary>
 public class CameraLockCtl : MonoBehaviour
 {
-    /// <summary>What the camera follows (mean position).</summary>
+    /// <summary>
+    /// 镜头跟随的对象（取平均位置）
+    /// </summary>
     public List<Transform> bindList = new List<Transform>();
-    /// <summary>The camera's distance from the followed point.</summary>
+    /// <summary>
+    /// 镜头与跟随点的距离
+    /// </summary>
     static readonly Vector3 offset = new Vector3(0, 6, -10);
-    /// <summary>How fast the camera catches up (per second).</summary>
+    /// <summary>
+    /// 镜头追赶速度（每秒）
+    /// </summary>
     const float followSpeed = 5;
 
-    /// <summary>The followed point without shake.</summary>
+    /// <summary>
+    /// 不含震动的跟随点
+    /// </summary>
     Vector3 lockPosition;
-    /// <summary>Zoom factor now (1 = normal, larger = closer).</summary>
+    /// <summary>
+    /// 当前缩放（1为正常，越大越近）
+    /// </summary>
     float zoom = 1;
     float zoomFrom = 1;
     float zoomTo = 1;
@@ -32,7 +42,9 @@ public class CameraLockCtl : MonoBehaviour
         bindList.Add(trs);
     }
 
-    /// <summary>Zooms to zoom within time seconds (real time): mode 2 eased, else linear.</summary>
+    /// <summary>
+    /// time秒（真实时间）内缩放到zoom：mode为2缓动，否则线性
+    /// </summary>
     public void Zoom(float zoom, float time, int mode)
     {
         zoomFrom = this.zoom;
@@ -42,7 +54,9 @@ public class CameraLockCtl : MonoBehaviour
         zoomMode = mode;
     }
 
-    /// <summary>Shakes the camera by up to amplitude, fading out over time seconds.</summary>
+    /// <summary>
+    /// 震动镜头，幅度至多amplitude，time秒内渐弱
+    /// </summary>
     public void Shock(Vector3 amplitude, float time)
     {
         shockAmplitude = amplitude;

@@ -7,7 +7,9 @@ using UnityEngine.UI;
 public class CharaDebutUICtl : MonoBehaviour
 {
     public Text nameLabel;
-    /// <summary>How long the banner shows, in real seconds.</summary>
+    /// <summary>
+    /// 横幅显示的真实秒数
+    /// </summary>
     const float showTime = 2;
 
     EventInfo onDone;

@@ -6,16 +6,22 @@ using UnityEngine;
 /// </summary>
 public static class Game
 {
-    /// <summary>The game world's time scale (charas, effects, AI timers); the menu sets it to 0.</summary>
+    /// <summary>
+    /// 游戏世界的时间缩放（角色、特效、AI计时）；菜单设为0
+    /// </summary>
     public static float worldTimeScale = 1;
 
-    /// <summary>The folder of the save stores (PSM); tests point it elsewhere.</summary>
+    /// <summary>
+    /// 存档（PSM）的文件夹；测试时指向别处
+    /// </summary>
     public static string saveFolder = Path.Combine(Application.persistentDataPath, "Save");
 
     static AudioSource bgmSource;
     static float bgmFadeTime;
 
-    /// <summary>Instantiates a UI prefab under GameManager.uiRoot and returns its T.</summary>
+    /// <summary>
+    /// 在GameManager.uiRoot下实例化UI预制体，返回其T
+    /// </summary>
     public static T Instantiate<T>(GameObject prefab) where T : Component
     {
         GameObject obj = Object.Instantiate<GameObject>(prefab);
@@ -23,7 +29,9 @@ public static class Game
         return obj.GetComponent<T>();
     }
 
-    /// <summary>The UI prefab Resources/UI/name.</summary>
+    /// <summary>
+    /// UI预制体Resources/UI/name
+    /// </summary>
     public static GameObject UIObj(string prefabName)
     {
         return Resources.Load<GameObject>("UI/" + prefabName);
@@ -34,7 +42,9 @@ public static class Game
         return Resources.Load<Sprite>(path);
     }
 
-    /// <summary>Unscaled frame time (UI, menus); with world, the game world's frame time.</summary>
+    /// <summary>
+    /// 不受缩放的帧时间（UI、菜单）；world时为世界帧时间
+    /// </summary>
     public static float RealDeltaTime(bool world = false)
     {
         return world ? WorldDeltaTime() : Time.unscaledDeltaTime;
@@ -45,20 +55,26 @@ public static class Game
         return Time.fixedDeltaTime;
     }
 
-    /// <summary>The game world's frame time: Time.deltaTime slowed by worldTimeScale.</summary>
+    /// <summary>
+    /// 游戏世界的帧时间：Time.deltaTime按worldTimeScale减慢
+    /// </summary>
     public static float WorldDeltaTime()
     {
         return Time.deltaTime * worldTimeScale;
     }
 
-    /// <summary>The persistent store of that name, as its file in saveFolder holds it now.</summary>
+    /// <summary>
+    /// 名为store的持久化存储，取saveFolder中其文件此刻的内容
+    /// </summary>
     public static SaveStore PSM(string store)
     {
         return new SaveStore(store);
     }
 
-    /// <summary>Plays Resources/Sound/name once at pos; the sound object lives as long as the clip.</summary>
-    /// <param name="ext">the file's extension (Resources finds the clip by name)</param>
+    /// <summary>
+    /// 在pos处播放一次Resources/Sound/name；声音对象存活至音频播完
+    /// </summary>
+    /// <param name="ext">文件扩展名（Resources按名称找音频）</param>
     public static void PlaySound(string name, string ext, Vector3 pos, float volume, float pitch)
     {
         GameObject obj = new GameObject("Sound/" + name);
@@ -71,15 +87,17 @@ public static class Game
         Object.Destroy(obj, source.clip.length / pitch);
     }
 
-    /// <summary>Plays a sound without a place (heard where the camera is).</summary>
+    /// <summary>
+    /// 播放无位置的声音（在镜头处听到）
+    /// </summary>
     public static void PlaySound(string name, string ext, float volume)
     {
         PlaySound(name, ext, GameManager.instance.cameraLockCtl.transform.position, volume, 1);
     }
 
     /// <summary>
-    /// Swaps the music: the one BGM source plays Resources/Sound/name, fading in over fadeTime seconds
-    /// (real time). The clip already playing goes on unless replay.
+    /// 换背景音乐：唯一的BGM音源播放Resources/Sound/name，fadeTime秒（真实时间）内淡入；
+    /// 该音频已在播放时继续，除非replay
     /// </summary>
     public static void SwapBGM(string name, string ext, int fadeTime, bool replay)
     {

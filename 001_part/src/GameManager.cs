@@ -21,7 +21,6 @@ public class GameManager : MonoBehaviour
     }
 
     public static GameManager instance;
-    /// <summary>The local player's chara.</summary>
     public static CharaCtl myChara;
     public static LanguagePack languagePack;
     public static PlayerCtl player1Ctl;
@@ -29,16 +28,21 @@ public class GameManager : MonoBehaviour
     public static Mode mode;
     public static GameState gameState;
     public static int myPlayerID;
-    /// <summary>Parent of the world objects.</summary>
+    /// <summary>
+    /// 世界对象的父节点
+    /// </summary>
     public static Transform objRoot;
-    /// <summary>Parent of the panels and UI.</summary>
     public static Transform uiRoot;
 
-    /// <summary>Network peers (null in a standalone game).</summary>
+    /// <summary>
+    /// 网络端（单机时为null）
+    /// </summary>
     public NetClient client;
     public NetServer server;
     public UdpCommunicator udpCommunicator;
-    /// <summary>The peers' charas by player id (empty in a standalone game).</summary>
+    /// <summary>
+    /// 各端角色，按玩家id（单机时为空）
+    /// </summary>
     public Dictionary<int, CharaCtl> playerDic = new Dictionary<int, CharaCtl>();
     public CameraLockCtl cameraLockCtl;
 
@@ -69,27 +73,33 @@ public class GameManager : MonoBehaviour
     void Start()
     {
         languagePack = LanguagePack.Load("English");
-        // LoadKeyConfigList adds the key names to nameEnumDic: a new scene starts it afresh
+        //LoadKeyConfigList会向nameEnumDic添加按键名：新场景先清空
         KeySetting.nameEnumDic.Clear();
         KeyConfigPanelCtl.LoadKeyConfigList();
         ApplyKeyConfig();
         TitlePanelCtl.Create();
     }
 
-    /// <summary>Gives player1Ctl and player2Ctl the keys of the key settings.</summary>
+    /// <summary>
+    /// 把按键设置的键交给player1Ctl与player2Ctl
+    /// </summary>
     public void ApplyKeyConfig()
     {
         player1Ctl.ApplyKeyList(KeyConfigPanelCtl.Player1keyList);
         player2Ctl.ApplyKeyList(KeyConfigPanelCtl.Player2keyList);
     }
 
-    /// <summary>Runs task after delay seconds of world time (worldTime) or of real time.</summary>
+    /// <summary>
+    /// delay秒后执行task，按世界时间（worldTime）或真实时间
+    /// </summary>
     public static void AddTask(float delay, EventInfo task, bool worldTime = true)
     {
         instance.taskList.Add(new TaskInfo { delay = delay, task = task, worldTime = worldTime });
     }
 
-    /// <summary>Puts a world object under the open level (it goes with it), else under objRoot.</summary>
+    /// <summary>
+    /// 世界对象放到打开的关卡下（随之销毁），否则放到objRoot下
+    /// </summary>
     public static void SetObjParent(Transform trs, bool worldPositionStays = true)
     {
         trs.SetParent(SceneCtl.lastSceneCtl != null ? SceneCtl.lastSceneCtl.transform : objRoot, worldPositionStays);

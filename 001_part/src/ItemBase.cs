@@ -20,7 +20,9 @@ public class ItemBase
     public string name;
     public Kind kind;
     public CharaCtl.WeponType wpType;
-    /// <summary>The animation prefix a weapon gives its chara ("Sword" → "SwordIdle").</summary>
+    /// <summary>
+    /// 武器给角色的动画前缀（"Sword" → "SwordIdle"）
+    /// </summary>
     public string modelPrefix;
     public string description;
     public float atk;
@@ -32,7 +34,6 @@ public class ItemBase
 
     static Dictionary<string, ItemBase> itemDic;
 
-    /// <summary>The item of that name in the item table.</summary>
     public static ItemBase Get(string name)
     {
         if (itemDic == null)
@@ -74,7 +75,9 @@ public class ItemBase
         return float.Parse(cell, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>The description shown in the menu: the name, then the text.</summary>
+    /// <summary>
+    /// 菜单中的描述：名称加说明
+    /// </summary>
     public string CallDescription(CharaCtl chara)
     {
         return "<color=#40a0ff>" + name + "</color>\n" + description;

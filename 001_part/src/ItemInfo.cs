@@ -6,7 +6,9 @@ public class ItemInfo
     public ItemBase itemBase;
     public int count;
 
-    /// <summary>The item's name (its icon is "Icon/Item@" + name).</summary>
+    /// <summary>
+    /// 物品名（图标为"Icon/Item@" + name）
+    /// </summary>
     public string name { get { return itemBase.name; } }
 
     public ItemInfo(ItemBase itemBase, int count)

@@ -18,7 +18,9 @@ public class KeyChosePanelCtl : PanelCtl
         hintLabel.text = GameManager.languagePack.uiInfo.Get("PressKey");
     }
 
-    /// <summary>Opens over the panel on top (locking it); onChosen gets the key as invoke param 0.</summary>
+    /// <summary>
+    /// 在最上层面板上打开（锁定它）；onChosen的调用参数0为按键
+    /// </summary>
     public static KeyChosePanelCtl Create(EventInfo onChosen)
     {
         KeyChosePanelCtl panel = Create<KeyChosePanelCtl>(TopPanel());

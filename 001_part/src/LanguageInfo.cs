@@ -12,7 +12,9 @@ public class LanguageInfo
         kvInfoDic[key] = new KVInfo(value);
     }
 
-    /// <summary>The text of key, or the key itself when the pack has none.</summary>
+    /// <summary>
+    /// key的文字，语言包中没有时为key本身
+    /// </summary>
     public string Get(string key)
     {
         KVInfo kvInfo;

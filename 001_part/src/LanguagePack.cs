@@ -6,11 +6,14 @@ using UnityEngine;
 /// </summary>
 public class LanguagePack
 {
-    /// <summary>Key names (key settings).</summary>
     public LanguageInfo keyInfo = new LanguageInfo();
-    /// <summary>Buttons, titles and labels.</summary>
+    /// <summary>
+    /// 按钮、标题与标签
+    /// </summary>
     public LanguageInfo uiInfo = new LanguageInfo();
-    /// <summary>Display names of the charas.</summary>
+    /// <summary>
+    /// 角色的显示名
+    /// </summary>
     public LanguageInfo charaInfo = new LanguageInfo();
 
     public static LanguagePack Load(string language)

@@ -6,17 +6,27 @@ using UnityEngine;
 /// </summary>
 public class MapNodeCtl : MonoBehaviour
 {
-    /// <summary>The node the player is in.</summary>
+    /// <summary>
+    /// 玩家所在的节点
+    /// </summary>
     public static MapNodeCtl preMapNode;
-    /// <summary>The summon circle (the way on) of the node, while one is open.</summary>
+    /// <summary>
+    /// 节点的召唤阵（前进之路），开着时有值
+    /// </summary>
     public static Transform lastSummonCircle;
-    /// <summary>World objects that belong to no node; destroyed when the battle ends (DestroyPubObjs).</summary>
+    /// <summary>
+    /// 不属于任何节点的世界对象；战斗结束时销毁（DestroyPubObjs）
+    /// </summary>
     public static List<GameObject> pubAllObjList = new List<GameObject>();
 
-    /// <summary>World objects of this node, destroyed with it.</summary>
+    /// <summary>
+    /// 本节点的世界对象，随节点销毁
+    /// </summary>
     public List<GameObject> allObjList = new List<GameObject>();
 
-    /// <summary>Makes the node nodeName under parent and enters it.</summary>
+    /// <summary>
+    /// 在parent下创建节点nodeName并进入
+    /// </summary>
     public static MapNodeCtl Create(string nodeName, Transform parent)
     {
         GameObject obj = new GameObject(nodeName);

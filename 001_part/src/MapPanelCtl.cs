@@ -10,7 +10,6 @@ public class MapPanelCtl : PanelCtl
         lastMapPanelCtl = this;
     }
 
-    /// <summary>Closes the map.</summary>
     public void CallDestroy()
     {
         Destroy(gameObject);

@@ -6,14 +6,18 @@ using UnityEngine;
 /// </summary>
 public class PanelCtl : MonoScriptBase
 {
-    /// <summary>Another panel is open over this one: it takes no input.</summary>
+    /// <summary>
+    /// 有别的面板开在其上：不接受输入
+    /// </summary>
     public bool lockState;
 
     PanelCtl parentPanel;
     EventInfo returnEvent;
     EventInfo closeEvent;
 
-    /// <summary>Opens Resources/UI/(T's name) under GameManager.uiRoot; parent stays locked while it is open.</summary>
+    /// <summary>
+    /// 在GameManager.uiRoot下打开Resources/UI/(T的类名)；打开期间parent保持锁定
+    /// </summary>
     public static T Create<T>(PanelCtl parent = null, EventInfo returnEvent = null, EventInfo closeEvent = null) where T : PanelCtl
     {
         T panel = Game.Instantiate<T>(Game.UIObj(typeof(T).Name));
@@ -27,13 +31,17 @@ public class PanelCtl : MonoScriptBase
         return panel;
     }
 
-    /// <summary>The panel on top: the newest open panel that is not locked.</summary>
+    /// <summary>
+    /// 最上层面板：最新打开且未锁定的面板
+    /// </summary>
     public static PanelCtl TopPanel()
     {
         return FindObjectsOfType<PanelCtl>().LastOrDefault(p => !p.lockState);
     }
 
-    /// <summary>Closes this panel: invokes returnEvent (param: this panel); the parent is unlocked when it is gone.</summary>
+    /// <summary>
+    /// 关闭本面板：调用returnEvent（参数为本面板）；销毁后解锁父面板
+    /// </summary>
     public void Return()
     {
         if (returnEvent != null)

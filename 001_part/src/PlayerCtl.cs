@@ -8,7 +8,9 @@ public class PlayerCtl
 {
     Dictionary<KeyEnum, KeyCode> keyDic = new Dictionary<KeyEnum, KeyCode>();
 
-    /// <summary>Keys already taken by KeyDownOnce in takenFrame.</summary>
+    /// <summary>
+    /// takenFrame帧中已被KeyDownOnce取走的键
+    /// </summary>
     HashSet<KeyEnum> takenSet = new HashSet<KeyEnum>();
     int takenFrame = -1;
 
@@ -22,7 +24,9 @@ public class PlayerCtl
         return keyDic[keyEnum];
     }
 
-    /// <summary>Binds the keys of a key list (names through KeySetting.nameEnumDic).</summary>
+    /// <summary>
+    /// 绑定keyList的键（名称经KeySetting.nameEnumDic转换）
+    /// </summary>
     public void ApplyKeyList(List<KeyConfigPanelCtl.KeyInfo> keyList)
     {
         foreach (KeyConfigPanelCtl.KeyInfo keyInfo in keyList)
@@ -31,19 +35,19 @@ public class PlayerCtl
         }
     }
 
-    /// <summary>The key is held.</summary>
     public bool Key(KeyEnum keyEnum)
     {
         return Input.GetKey(GetKeyCode(keyEnum));
     }
 
-    /// <summary>The key went down this frame.</summary>
     public bool KeyDown(KeyEnum keyEnum)
     {
         return Input.GetKeyDown(GetKeyCode(keyEnum));
     }
 
-    /// <summary>The key went down this frame and no other KeyDownOnce took it yet (one press moves one thing).</summary>
+    /// <summary>
+    /// 本帧按下且未被其他KeyDownOnce取走（一次按键只动一处）
+    /// </summary>
     public bool KeyDownOnce(KeyEnum keyEnum)
     {
         if (takenFrame != Time.frameCount)

@@ -12,10 +12,14 @@ public class SaveStore
 
     string path;
 
-    /// <summary>key → { "type": assembly-qualified type name, "value": the value as json }</summary>
+    /// <summary>
+    /// key → { "type": 程序集限定类型名, "value": 值的json }
+    /// </summary>
     JsonObject root = new JsonObject();
 
-    /// <summary>The store of that name, read from Game.saveFolder/store.json if the file is there.</summary>
+    /// <summary>
+    /// 名为store的存储，文件存在时读自Game.saveFolder/store.json
+    /// </summary>
     public SaveStore(string store)
     {
         path = Path.Combine(Game.saveFolder, store + ".json");
@@ -25,7 +29,9 @@ public class SaveStore
         }
     }
 
-    /// <summary>The value stored under key, of the type it was stored with; null when absent.</summary>
+    /// <summary>
+    /// key下的值，类型同存入时；没有时为null
+    /// </summary>
     public object Get(string key)
     {
         JsonNode entry = root[key];
@@ -33,7 +39,9 @@ public class SaveStore
         return entry["value"].Deserialize(Type.GetType((string)entry["type"], true), options);
     }
 
-    /// <summary>Stores value under key and writes the file at once.</summary>
+    /// <summary>
+    /// 把value存到key下并立即写文件
+    /// </summary>
     public void Set(string key, object value)
     {
         root[key] = new JsonObject

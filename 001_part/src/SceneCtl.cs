@@ -7,7 +7,9 @@ public class SceneCtl : MonoBehaviour
 {
     public static SceneCtl lastSceneCtl;
 
-    /// <summary>Makes the level root sceneName under GameManager.objRoot.</summary>
+    /// <summary>
+    /// 在GameManager.objRoot下创建关卡根节点
+    /// </summary>
     public static SceneCtl Create(string sceneName)
     {
         GameObject obj = new GameObject(sceneName);

@@ -19,7 +19,9 @@ public class TitlePanelCtl : PanelCtl
         return Create<TitlePanelCtl>();
     }
 
-    /// <summary>Button: starts a standalone battle and closes the title.</summary>
+    /// <summary>
+    /// 按钮：开始单机战斗并关闭标题
+    /// </summary>
     public void StartGame()
     {
         BattlePanelCtl.Create();

@@ -5,13 +5,21 @@ using UnityEngine;
 /// </summary>
 public class UIBindCtl : MonoBehaviour
 {
-    /// <summary>The collider the UI follows (its bounds' top).</summary>
+    /// <summary>
+    /// UI跟随的碰撞体（其包围盒顶部）
+    /// </summary>
     public Collider bind;
-    /// <summary>Height above the top of bind.</summary>
+    /// <summary>
+    /// 高出bind顶部的高度
+    /// </summary>
     public float height;
-    /// <summary>Parent of the weapon slots (HUD only).</summary>
+    /// <summary>
+    /// 武器栏的父节点（仅HUD）
+    /// </summary>
     public Transform weponRoot;
-    /// <summary>The weapon slots; the chosen one lights.</summary>
+    /// <summary>
+    /// 武器栏；选中的一格高亮
+    /// </summary>
     public ItemUIGroup weponGroup = new ItemUIGroup { widthCount = 3, delta = new Vector2(48, 0) };
 
     void Update()
@@ -20,7 +28,9 @@ public class UIBindCtl : MonoBehaviour
         transform.position = new Vector3(bounds.center.x, bounds.max.y + height, bounds.center.z);
     }
 
-    /// <summary>Lights the weapon slot index and shows that weapon's icon in it.</summary>
+    /// <summary>
+    /// 高亮第index格武器栏并在其中显示该武器图标
+    /// </summary>
     public void SwapWeponUI(int index, CharaCtl.EquipInfo equipInfo)
     {
         weponGroup.index = index;

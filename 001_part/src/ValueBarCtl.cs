@@ -6,25 +6,34 @@ using UnityEngine.UI;
 /// </summary>
 public class ValueBarCtl : MonoBehaviour
 {
-    /// <summary>The bar's fill (fillAmount = rate, colour gradientColors[0]).</summary>
+    /// <summary>
+    /// 填充图（fillAmount = rate，颜色gradientColors[0]）
+    /// </summary>
     public Image fillImage;
     public Image backGroundImage;
     public Color[] gradientColors = { Color.white };
-    /// <summary>The fill, 0..1.</summary>
+    /// <summary>
+    /// 填充比例，0..1
+    /// </summary>
     public float rate = 1;
-    /// <summary>The alpha of all its graphics (callers fade it).</summary>
+    /// <summary>
+    /// 所有图形的透明度（由调用方渐变）
+    /// </summary>
     public float alpha = 1;
 
-    /// <summary>Follows a collider (null for a bar inside a panel).</summary>
+    /// <summary>
+    /// 跟随碰撞体（面板内的条为null）
+    /// </summary>
     public UIBindCtl bindCtl { get { return GetComponent<UIBindCtl>(); } }
 
-    /// <summary>Instantiates the UI prefab prefabName.</summary>
     public static ValueBarCtl Create(string prefabName)
     {
         return Game.Instantiate<ValueBarCtl>(Game.UIObj(prefabName));
     }
 
-    /// <summary>Shows rate, colour and alpha (callers also call it at once after setting a bar up).</summary>
+    /// <summary>
+    /// 显示比例、颜色与透明度（调用方设好条后也立即调用一次）
+    /// </summary>
     public void Update()
     {
         fillImage.fillAmount = rate;

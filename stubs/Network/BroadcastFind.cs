@@ -8,7 +8,9 @@ using UnityEngine;
 public class BroadcastFind : MonoBehaviour
 {
     public static BroadcastFind instance;
-    /// <summary>This peer has opened a room.</summary>
+    /// <summary>
+    /// 本端已创建房间
+    /// </summary>
     public static bool hasCreateRoom;
 
     void Awake()
@@ -16,7 +18,9 @@ public class BroadcastFind : MonoBehaviour
         instance = this;
     }
 
-    /// <summary>Stops looking for rooms.</summary>
+    /// <summary>
+    /// 停止查找房间
+    /// </summary>
     public void ToClose()
     {
         Destroy(gameObject);

@@ -6,10 +6,11 @@
 /// </summary>
 public class NetClient
 {
-    /// <summary>Invoked (param: this client) when the connection ends.</summary>
+    /// <summary>
+    /// 连接结束时调用（参数为本客户端）
+    /// </summary>
     public EventInfo disconnectedEvent;
 
-    /// <summary>Ends the connection.</summary>
     public void Close()
     {
         if (disconnectedEvent != null)

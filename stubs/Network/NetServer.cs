@@ -6,10 +6,11 @@
 /// </summary>
 public class NetServer
 {
-    /// <summary>Invoked (param: this server) when the server stops.</summary>
+    /// <summary>
+    /// 主机停止时调用（参数为本主机）
+    /// </summary>
     public EventInfo disconnectedEvent;
 
-    /// <summary>Stops the server.</summary>
     public void Close()
     {
         if (disconnectedEvent != null)

@@ -6,7 +6,6 @@
 /// </summary>
 public class UdpCommunicator
 {
-    /// <summary>Stops the LAN communication.</summary>
     public void Close()
     {
     }
