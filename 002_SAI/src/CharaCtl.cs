@@ -182,6 +182,10 @@ public class CharaCtl : MonoBehaviour
     public float shapeWidth = 0.6f;
     public float shapeHeight = 1.6f;
     public float shapeDepth = 0.4f;
+    /// <summary>
+    /// 身前攻击区域从身体前沿算起的长度，取其AI所选近战动作的最远距离（预制体中设置；为0时按身宽）
+    /// </summary>
+    public float atkReach;
 
     public List<PartInfo> partsList = new List<PartInfo>();
     public List<BuffCtl> buffList = new List<BuffCtl>();
@@ -601,7 +605,7 @@ public class CharaCtl : MonoBehaviour
             return atkCollider.bounds;
         }
         Bounds body = GetShapeBounds();
-        float reach = Mathf.Max(1.3f, body.size.x * 1.5f);
+        float reach = atkReach > 0 ? atkReach + 0.1f : Mathf.Max(1.3f, body.size.x * 1.5f);
         float height = body.size.y * 1.5f;
         Vector3 center = body.center;
         center.x += faceRate * (body.extents.x + reach * 0.5f - 0.1f);

@@ -118,11 +118,11 @@ public class F : MonoBehaviour
             }
         }
         float dt = Game.WorldDeltaTime();
-        //足够强的向上的力托住物体，期间不因重力下落
+        //足够强的向上的力托住物体，抵消这一帧重力带来的下落速度（代码设定的下落速度不受影响）
         if (f.y > liftForce && rigidbody != null && rigidbody.velocity.y < 0)
         {
             Vector3 velocity = rigidbody.velocity;
-            velocity.y = 0;
+            velocity.y = Mathf.Min(0, velocity.y - Physics.gravity.y * dt);
             rigidbody.velocity = velocity;
         }
         transform.position += f * dt;

@@ -4,19 +4,6 @@ using Xunit;
 
 public class AmyTests
 {
-    static bool RunUntil(System.Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds; t += World.frame)
-        {
-            World.Run(World.frame);
-            if (done())
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
     [Theory]
     [InlineData(KeyCode.J, "Atk3 Atk Atk5", "5 10 10")]
     [InlineData(KeyCode.K, "Atk5 Atk2 Backwards ShieldBreak", "0 0 5 20")]
@@ -46,7 +33,7 @@ public class AmyTests
         slime.info.hp = slime.info.maxHp = 1000;
         World.Key(KeyCode.J, 1f);
         Assert.Equal(100 - 5 - 3 * 5, amy.info.sp);
-        Assert.True(RunUntil(() => slime.info.hp < 1000, 0.5f));
+        Assert.True(World.RunUntil(() => slime.info.hp < 1000, 0.5f));
         Assert.Equal(1000 - 8 * 1.45f * (1 - slime.info.defRate), slime.info.hp, 3);
     }
 
@@ -72,6 +59,19 @@ public class AmyTests
         Assert.Equal(1, amy.info.atkSpeed, 4);
         Assert.Equal(4, amy.info.movSpeed, 4);
         Assert.Equal(0, amy.uiBindCtl.weponGroup.index);
+    }
+
+    [Fact]
+    public void AirPlungeDropsAtOnceFromTheRisingJump()
+    {
+        CharaCtl amy = World.StartBattle();
+        World.Key(KeyCode.N);
+        World.Run(0.2f);
+        Assert.True(amy.transform.position.y > 0.5f);
+        World.Key(KeyCode.J);
+        Assert.Equal("JumpAtk2", amy.aniPlayer.preAniName);
+        //grd（0.15秒）起以50的速度下落，起跳的力不再托住
+        Assert.True(World.RunUntil(() => amy.transform.position.y == 0, 0.2f));
     }
 
     [Fact]
@@ -102,7 +102,7 @@ public class AmyTests
         Assert.Equal(1, bar.alpha);
 
         amy.info.shield = 1;
-        Assert.True(RunUntil(() => amy.aniPlayer.preAniName == "ShieldBroken", 2));
+        Assert.True(World.RunUntil(() => amy.aniPlayer.preAniName == "ShieldBroken", 2));
         Assert.Equal(0, amy.info.shield);
         Input.SetKey(KeyCode.S, false);
         Object.Destroy(slime.gameObject);
@@ -120,7 +120,7 @@ public class AmyTests
         CharaCtl amy = World.StartBattle();
         amy.info.hp = 20;
         CharaCtl assassin = World.Spawn("Assassin", 1.5f);
-        Assert.True(RunUntil(() => amy == null, 5));
+        Assert.True(World.RunUntil(() => amy == null, 5));
         Assert.DoesNotContain(Object.FindObjectsOfType<ValueBarCtl>(), b => b.bindCtl.bind == null);
 
         amy = World.StartBattle();
@@ -130,7 +130,7 @@ public class AmyTests
         assassin.faceRate = -1;
         assassin.aniPlayer.Play("Shield");
         World.Key(KeyCode.K);
-        Assert.True(RunUntil(() => assassin.info.shield < assassin.info.maxShield, 0.3f));
+        Assert.True(World.RunUntil(() => assassin.info.shield < assassin.info.maxShield, 0.3f));
         Assert.Equal(assassin.info.maxHp, assassin.info.hp);
         float shield = assassin.info.shield;
         World.Run(2.5f);
@@ -156,12 +156,12 @@ public class AmyTests
 
         //Amy rushes in: it raises its guard, and drops it when she turns away
         int i = 0;
-        Assert.True(RunUntil(() =>
+        Assert.True(World.RunUntil(() =>
         {
             amy.transform.position = new Vector3(i++ % 2 * 0.2f, 0, 0);
             return general.aniPlayer.preAniName == "Shield";
         }, 3));
         amy.faceRate = general.faceRate;
-        Assert.True(RunUntil(() => general.aniPlayer.preAniName != "Shield", 0.1f));
+        Assert.True(World.RunUntil(() => general.aniPlayer.preAniName != "Shield", 0.1f));
     }
 }

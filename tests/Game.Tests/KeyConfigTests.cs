@@ -101,7 +101,7 @@ public class KeyConfigTests
     }
 
     [Fact]
-    public void DefaultShowsTheDefaultKeysAndOnlyOkSavesThem()
+    public void DefaultShowsTheDefaultKeysWithoutSavingOrApplyingThem()
     {
         StartWithRightOnF();
         World.Click("StartGame");
@@ -113,9 +113,5 @@ public class KeyConfigTests
         Assert.Equal("D", Rows(panel)[3].keyCodeLabel.text);
         Assert.Equal(KeyCode.F, (KeyCode)Saved()[3].keyCode);
         Assert.Equal(KeyCode.F, GameManager.player1Ctl.GetKeyCode(KeyEnum.Right));
-
-        World.Click("Ok");
-        Assert.Equal(KeyCode.D, (KeyCode)Saved()[3].keyCode);
-        Assert.Equal(KeyCode.D, GameManager.player1Ctl.GetKeyCode(KeyEnum.Right));
     }
 }

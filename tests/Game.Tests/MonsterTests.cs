@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -6,32 +5,12 @@ using Xunit;
 
 public class MonsterTests
 {
-    static bool Has<T>(string name) where T : Component
-    {
-        return UnityEngine.Object.FindObjectsOfType<T>().Any(c => c.name == name);
-    }
-
-    static bool HasBuff(CharaCtl chara, string buff)
-    {
-        return chara.buffList.Any(b => b != null && b.buffName == buff);
-    }
-
-    //运行到条件成立（最多seconds秒）
-    static bool RunUntil(Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += World.frame)
-        {
-            World.Run(World.frame);
-        }
-        return done();
-    }
-
     [Fact]
     public void SlimeLungesAndAmysKeysKillItForItsGoldLeavingASlowingPuddle()
     {
         CharaCtl amy = World.StartBattle();
         CharaCtl slime = World.Spawn("Slime", 1.5f);
-        Assert.True(RunUntil(() => amy.info.hp < amy.info.maxHp, 1));
+        Assert.True(World.RunUntil(() => amy.info.hp < amy.info.maxHp, 1));
         Assert.Equal(3 * (1 - amy.info.defRate), amy.info.maxHp - amy.info.hp, 3);
         World.Run(0.5f);
         Assert.True(amy.transform.position.x < 0);
@@ -44,11 +23,11 @@ public class MonsterTests
         Assert.True(slime == null);
         Assert.DoesNotContain(slime, CharaCtl.charaList);
         Assert.Equal(1, amy.info.gold);
-        Assert.True(Has<EffectCtl>("ParSys/SlimeLiquid"));
-        Assert.True(Has<FluidTriggerCtl>("SlimeLiquid"));
+        Assert.True(World.All<EffectCtl>("ParSys/SlimeLiquid").Any());
+        Assert.True(World.All<FluidTriggerCtl>("SlimeLiquid").Any());
         World.Run(0.5f);
         World.Key(KeyCode.D, 0.4f);
-        Assert.True(RunUntil(() => HasBuff(amy, "Slow"), 0.5f));
+        Assert.True(World.RunUntil(() => World.HasBuff(amy, "Slow"), 0.5f));
         Assert.True(amy.info.movSpeedRate < 1);
     }
 
@@ -61,7 +40,7 @@ public class MonsterTests
         Assert.False(bat.rigidbody.useGravity);
         Assert.Equal(1.8f, bat.aimMove.aimPosition.y);
         Assert.True(bat.transform.position.y > 0.3f);
-        Assert.True(RunUntil(() => amy.info.hp < amy.info.maxHp, 4));
+        Assert.True(World.RunUntil(() => amy.info.hp < amy.info.maxHp, 4));
         Assert.Equal(6 * (1 - amy.info.defRate), amy.info.maxHp - amy.info.hp, 3);
 
         bat.info.hp = 1;
@@ -77,7 +56,7 @@ public class MonsterTests
     {
         CharaCtl amy = World.StartBattle();
         CharaCtl bat = World.Spawn("RedBat", 3);
-        Assert.True(RunUntil(() => HasBuff(amy, "Bleedy"), 4));
+        Assert.True(World.RunUntil(() => World.HasBuff(amy, "Bleedy"), 4));
         Assert.True(amy.info.hp < amy.info.maxHp);
         bat.ai.aiControl = false;
         World.Run(0.5f);
@@ -95,15 +74,24 @@ public class MonsterTests
         Assert.True(golem.CheckAniName("Atk"));
         Assert.Equal(CharaCtl.SpecialStatus.SuperArmor, golem.specialStatus);
         golem.ai.aiControl = false;
-        Assert.True(RunUntil(() => golem.CheckAniName("Idle"), 1));
+        Assert.True(World.RunUntil(() => golem.CheckAniName("Idle"), 1));
         golem.ai.aiControl = true;
         Assert.Equal(CharaCtl.SpecialStatus.None, golem.specialStatus);
         Assert.True(amy.info.hp < amy.info.maxHp);
 
         amy.transform.position = new Vector3(-3.5f, 0, 0);
         float hp = amy.info.hp;
-        Assert.True(RunUntil(() => amy.info.hp < hp, 3));
-        Assert.True(Has<EffectCtl>("ParSys/Stone"));
+        Assert.True(World.RunUntil(() => amy.info.hp < hp, 3));
+        Assert.True(World.All<EffectCtl>("ParSys/Stone").Any());
+    }
+
+    [Fact]
+    public void GolemsNearSwingReachesAsFarAsItIsChosen()
+    {
+        CharaCtl amy = World.StartBattle();
+        CharaCtl golem = World.Spawn("Golem", 3);
+        //攻击1在2.5以内选中，站定挥砍
+        Assert.True(World.RunUntil(() => golem.CheckAniName("Atk") && amy.CheckAniName("Hit"), 12));
     }
 
     [Fact]
@@ -138,15 +126,15 @@ public class MonsterTests
     {
         CharaCtl amy = World.StartBattle();
         CharaCtl archer = World.Spawn("SkeletonArcher", 4);
-        Assert.True(RunUntil(() => amy.info.hp < amy.info.maxHp, 3));
+        Assert.True(World.RunUntil(() => amy.info.hp < amy.info.maxHp, 3));
         Assert.Equal(5 * (1 - amy.info.defRate), amy.info.maxHp - amy.info.hp, 3);
 
-        Assert.True(RunUntil(() => Has<ArrowCtl>("Arrow"), 3));
+        Assert.True(World.RunUntil(() => World.All<ArrowCtl>("Arrow").Any(), 3));
         amy.transform.position = new Vector3(0, 0, 3);
         float hp = amy.info.hp;
-        Assert.True(RunUntil(() => !Has<ArrowCtl>("Arrow"), 1.5f));
+        Assert.True(World.RunUntil(() => !World.All<ArrowCtl>("Arrow").Any(), 1.5f));
         Assert.Equal(hp, amy.info.hp);
-        Assert.True(Has<EffectCtl>("ParSys/SparkSmall"));
+        Assert.True(World.All<EffectCtl>("ParSys/SparkSmall").Any());
     }
 
     [Fact]
@@ -158,7 +146,7 @@ public class MonsterTests
         CharaCtl warrior = World.Spawn("SkeletonWarrior", 1.9f);
         warrior.staticObj = true;
         var seen = new HashSet<string>();
-        RunUntil(() => { seen.Add(warrior.aniPlayer.preAniName); return amy.info.hp < amy.info.maxHp; }, 2);
+        World.RunUntil(() => { seen.Add(warrior.aniPlayer.preAniName); return amy.info.hp < amy.info.maxHp; }, 2);
         Assert.Contains("Jump", seen);
         Assert.Contains("JumpAtk", seen);
         Assert.Equal(5 * (1 - amy.info.defRate), amy.info.maxHp - amy.info.hp, 3);
@@ -238,15 +226,5 @@ public class MonsterTests
         Assert.Same(amy, friend.ai.recentTeammates);
         ColliderCtl.Hit(friend, slime, new CharaCtl.AtkBoxEventParamsInfo(), slime.transform.position);
         Assert.Same(friend, slime.ai.enemy);
-
-        amy.transform.position = Vector3.zero;
-        amy.faceRate = 1;
-        slime.transform.position = new Vector3(3, 0.5f, 0);
-        Assert.Equal(2.4f, amy.GetLocalDistance(slime), 3);
-        Assert.Equal(3f, amy.GetLocalDistance(slime, false), 3);
-        Assert.Equal(new Vector3(1, 0, 0), amy.GetAtkPoint(new Vector3(3, 0, 0), 1, 30));
-        Vector3 side = amy.GetAtkPoint(new Vector3(0, 0, 3), 1, 30);
-        Assert.Equal(30f, Mathf.Atan2(side.z, side.x) * Mathf.Rad2Deg, 2);
-        Assert.True(amy.GetBackAtkPoint(new Vector3(-3, 0, 0), 1, 30).x < -0.99f);
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -8,26 +7,6 @@ using Xunit;
 /// </summary>
 public class TrapTests
 {
-    static bool Until(float seconds, Func<bool> condition)
-    {
-        for (float t = 0; t < seconds; t += World.frame)
-        {
-            World.Run(World.frame);
-            if (condition()) return true;
-        }
-        return false;
-    }
-
-    static bool Has(CharaCtl chara, string buff)
-    {
-        return chara.buffList.Any(b => b != null && b.buffName == buff);
-    }
-
-    static T[] All<T>(string name) where T : Component
-    {
-        return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.name == name).ToArray();
-    }
-
     [Fact]
     public void SpikeTrapStrikesWhoeverComesNearAlliesTooAndTheyBleed()
     {
@@ -39,7 +18,7 @@ public class TrapTests
         int playId = alone.aniPlayer.playId;
         World.Run(1.5f);
         Assert.True(amy.info.hp < amy.info.maxHp - 5);
-        Assert.True(Has(amy, "Bleedy"));
+        Assert.True(World.HasBuff(amy, "Bleedy"));
         Assert.True(ally.info.hp <= ally.info.maxHp - 20);
         Assert.Equal(playId, alone.aniPlayer.playId);
     }
@@ -66,18 +45,18 @@ public class TrapTests
         CharaCtl vine = World.Spawn("Vine", 0.5f);
         World.Run(0.5f);
         Assert.Equal("Bound", vine.aniPlayer.preAniName);
-        Assert.True(Has(amy, "Bound") && amy.inControlState);
+        Assert.True(World.HasBuff(amy, "Bound") && amy.inControlState);
         World.Key(KeyCode.D, 0.5f);
         Assert.Equal(0f, amy.transform.position.x);
         World.Run(2.2f);
-        Assert.False(Has(amy, "Bound"));
+        Assert.False(World.HasBuff(amy, "Bound"));
         Assert.Equal(0f, vine.aniPlayer.speed);
-        Assert.True(Until(0.3f, () => vine.aniPlayer.speed < 0));
-        Assert.True(Until(1f, () => Has(amy, "Bound")));
+        Assert.True(World.RunUntil(() => vine.aniPlayer.speed < 0, 0.3f));
+        Assert.True(World.RunUntil(() => World.HasBuff(amy, "Bound"), 1f));
         vine.info.hp = 0;
         World.Run(2 * World.frame);
         Assert.True(vine == null);
-        Assert.False(Has(amy, "Bound") || amy.inControlState);
+        Assert.False(World.HasBuff(amy, "Bound") || amy.inControlState);
     }
 
     [Fact]
@@ -88,11 +67,11 @@ public class TrapTests
         amy.info.hp = amy.info.maxHp = 1000;
         World.Spawn("Chomper", 3f);
         bool sparkOnAmy = false;
-        Assert.True(Until(20f, () =>
+        Assert.True(World.RunUntil(() =>
         {
-            sparkOnAmy |= All<EffectCtl>("ParSys/SeedSpark").Any(e => Mathf.Abs(e.transform.position.x - amy.transform.position.x) < 0.6f);
-            return sparkOnAmy && Has(amy, "Poisoning");
-        }));
+            sparkOnAmy |= World.All<EffectCtl>("ParSys/SeedSpark").Any(e => Mathf.Abs(e.transform.position.x - amy.transform.position.x) < 0.6f);
+            return sparkOnAmy && World.HasBuff(amy, "Poisoning");
+        }, 20f));
         Assert.True(amy.info.hp < amy.info.maxHp);
     }
 
@@ -106,7 +85,7 @@ public class TrapTests
         bool wasUnder = false;
         float travel = 0;
         Vector3 last = chomper.transform.position;
-        Assert.True(Until(20f, () =>
+        Assert.True(World.RunUntil(() =>
         {
             bool under = chomper.CheckAniName("Ground") && chomper.specialStatus == CharaCtl.SpecialStatus.Invincible;
             travel += under ? Vector3.Distance(last, chomper.transform.position) : 0;
@@ -118,7 +97,7 @@ public class TrapTests
             bool burst = wasUnder && !under;
             wasUnder = under;
             return burst && chomper.specialStatus == CharaCtl.SpecialStatus.Normal && travel > 2f;
-        }));
+        }, 20f));
     }
 
     [Fact]
@@ -130,11 +109,11 @@ public class TrapTests
         Vector3 warning = Vector3.zero;
         float warned = 0, struck = 0, time = 0;
         bool broke = false;
-        Assert.True(Until(12f, () =>
+        Assert.True(World.RunUntil(() =>
         {
             time += World.frame;
-            broke |= All<EffectCtl>("ParSys/WildfireBreak").Any(e => Vector3.Distance(e.transform.position, amy.GetShapeBounds().center) < 0.8f);
-            EffectCtl mark = All<EffectCtl>("EarlyWarning").FirstOrDefault();
+            broke |= World.All<EffectCtl>("ParSys/WildfireBreak").Any(e => Vector3.Distance(e.transform.position, amy.GetShapeBounds().center) < 0.8f);
+            EffectCtl mark = World.All<EffectCtl>("EarlyWarning").FirstOrDefault();
             if (warned == 0 && mark != null)
             {
                 warned = time;
@@ -145,7 +124,7 @@ public class TrapTests
                 struck = time;
             }
             return broke && struck > 0;
-        }));
+        }, 12f));
         Assert.InRange(struck - warned, 0.95f, 1.1f);
     }
 
@@ -198,7 +177,7 @@ public class TrapTests
         Assert.InRange(bow.info.hp, 14.8f, 15.2f);
         Assert.Equal(bow.info.hpRate, bar.rate, 3);
         float rate = bar.rate;
-        Assert.True(Until(2f, () => amy.info.hp < amy.info.maxHp && All<EffectCtl>("ParSys/SparkSmall").Length > 0));
+        Assert.True(World.RunUntil(() => amy.info.hp < amy.info.maxHp && World.All<EffectCtl>("ParSys/SparkSmall").Length > 0, 2f));
         Assert.True(bar.rate < rate);
         World.Run(3f);
         Assert.True(bow == null && bar == null);
@@ -209,14 +188,14 @@ public class TrapTests
     {
         CharaCtl amy = World.StartBattle();
         CharaCtl slime = World.Spawn("IceSlime", 3f);
-        Assert.True(Until(4f, () => Has(amy, "Frozen")));
+        Assert.True(World.RunUntil(() => World.HasBuff(amy, "Frozen"), 4f));
         Assert.True(amy.inControlState);
         Assert.Equal(0f, amy.aniPlayer.speedRate);
-        int puddles = All<FluidTriggerCtl>("IceSlimeLiquid").Length;
+        int puddles = World.All<FluidTriggerCtl>("IceSlimeLiquid").Length;
         Assert.True(puddles > 0);
         slime.info.hp = 0;
         World.Run(2 * World.frame);
-        Assert.Equal(puddles + 1, All<FluidTriggerCtl>("IceSlimeLiquid").Length);
+        Assert.Equal(puddles + 1, World.All<FluidTriggerCtl>("IceSlimeLiquid").Length);
     }
 
     [Fact]
@@ -226,21 +205,21 @@ public class TrapTests
         CharaCtl amy = World.StartBattle();
         CharaCtl golem = World.Spawn("IceGolem", 3f);
         bool slam = false, moved = false, followed = false;
-        Assert.True(Until(25f, () =>
+        Assert.True(World.RunUntil(() =>
         {
-            if (golem.CheckAniName("Atk2") && All<EffectCtl>("ParSys/Stone2").Length == 8)
+            if (golem.CheckAniName("Atk2") && World.All<EffectCtl>("ParSys/Stone2").Length == 8)
             {
                 slam = golem.specialStatus == CharaCtl.SpecialStatus.Invincible;
             }
             LaserCtl laser = UnityEngine.Object.FindObjectOfType<LaserCtl>();
-            if (laser != null && Has(amy, "Frozen") && !moved)
+            if (laser != null && World.HasBuff(amy, "Frozen") && !moved)
             {
                 amy.transform.position += Vector3.forward * 1.5f;
                 moved = true;
             }
-            followed |= laser != null && moved && laser.aimPosition.z > 0.7f && All<FluidTriggerCtl>("IceSlimeLiquid").Length > 0;
+            followed |= laser != null && moved && laser.aimPosition.z > 0.7f && World.All<FluidTriggerCtl>("IceSlimeLiquid").Length > 0;
             return slam && followed;
-        }));
+        }, 25f));
     }
 
     [Fact]
@@ -250,15 +229,15 @@ public class TrapTests
         CharaCtl amy = World.StartBattle();
         CharaCtl golem = World.Spawn("IceGolem", 1f);
         World.Run(World.frame);
-        Assert.True(Until(10f, () =>
+        Assert.True(World.RunUntil(() =>
         {
             ColliderCtl.Hit(amy, golem, new CharaCtl.AtkBoxEventParamsInfo(), golem.transform.position);
             World.Run(0.3f);
             return golem.CheckAniName("Catch");
-        }));
-        Assert.True(Until(3f, () => amy.transform.parent == golem.GetPart("Catch").transform));
+        }, 10f));
+        Assert.True(World.RunUntil(() => amy.transform.parent == golem.GetPart("Catch").transform, 3f));
         float hp = amy.info.hp;
-        Assert.True(Until(8f, () => amy.transform.parent == GameManager.objRoot && amy.info.hp < hp - 15));
+        Assert.True(World.RunUntil(() => amy.transform.parent == GameManager.objRoot && amy.info.hp < hp - 15, 8f));
     }
 
     [Fact]
@@ -271,16 +250,16 @@ public class TrapTests
         World.Run(0.6f);
         Assert.Same(slow, BuffCtl.Create(amy, "Slow", 1, 1f));
         World.Run(0.6f);
-        Assert.True(Has(amy, "Slow"));
+        Assert.True(World.HasBuff(amy, "Slow"));
         World.Run(0.5f);
-        Assert.False(Has(amy, "Slow"));
+        Assert.False(World.HasBuff(amy, "Slow"));
         Assert.Equal(speed, amy.info.movSpeed, 3);
 
         BuffCtl frozen = BuffCtl.Create(amy, "Frozen", 1, 5f);
         Assert.True(amy.inControlState && amy.aniPlayer.speedRate == 0);
         UnityEngine.Object.Destroy(frozen);
         World.Run(World.frame);
-        Assert.False(amy.inControlState || Has(amy, "Frozen"));
+        Assert.False(amy.inControlState || World.HasBuff(amy, "Frozen"));
         Assert.Equal(1f, amy.aniPlayer.speedRate);
         Assert.True(frozen == null && amy.transform.Find("Frozen") == null);
 
@@ -299,7 +278,7 @@ public class TrapTests
         World.Run(World.frame);
         slime.info.hp = 0;
         World.Run(0.1f);
-        Assert.True(Has(amy, "Frozen"));
-        Assert.False(Has(ally, "Frozen"));
+        Assert.True(World.HasBuff(amy, "Frozen"));
+        Assert.False(World.HasBuff(ally, "Frozen"));
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,28 @@ static class World
         int count = Math.Max(1, (int)Math.Round(seconds / frame));
         for (int i = 0; i < count; i++) Engine.Step(frame);
         Assert.Empty(Engine.errors);
+    }
+
+    /// <summary>Runs frames until done holds (at most seconds); whether it held.</summary>
+    public static bool RunUntil(Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds; t += frame)
+        {
+            Run(frame);
+            if (done()) return true;
+        }
+        return false;
+    }
+
+    public static bool HasBuff(CharaCtl chara, string buff)
+    {
+        return chara.buffList.Any(b => b != null && b.buffName == buff);
+    }
+
+    /// <summary>The live components of type T on objects named so.</summary>
+    public static T[] All<T>(string name) where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.name == name).ToArray();
     }
 
     public static void Key(KeyCode key, float seconds = frame)

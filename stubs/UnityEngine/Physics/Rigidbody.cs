@@ -4,8 +4,6 @@ namespace UnityEngine
     /// <summary>Plainest physics: moves by its velocity and gravity each frame, and stops on the floor y = 0.</summary>
     public sealed class Rigidbody : Component
     {
-        const float gravity = 9.81f;
-
         public Vector3 velocity { get; set; }
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
@@ -14,7 +12,7 @@ namespace UnityEngine
         {
             if (isKinematic) return;
             Vector3 v = velocity;
-            if (useGravity) v.y -= gravity * dt;
+            if (useGravity) v += Physics.gravity * dt;
             Vector3 pos = transform.position + v * dt;
             if (pos.y < 0f)
             {
