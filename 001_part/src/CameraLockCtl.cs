@@ -68,10 +68,10 @@ public class CameraLockCtl : MonoBehaviour
     {
         float dt = Time.unscaledDeltaTime;
 
-        if (zoomTimer < zoomTime)
+        if (zoomTimer <= zoomTime)
         {
             zoomTimer += dt;
-            float t = Mathf.Clamp01(zoomTimer / zoomTime);
+            float t = zoomTime > 0 ? Mathf.Clamp01(zoomTimer / zoomTime) : 1;
             if (zoomMode == 2)
             {
                 t = 1 - (1 - t) * (1 - t);

@@ -69,7 +69,7 @@ public class ItemUICtl : MonoBehaviour {
 
             if (!fast)
             {
-                rectTrs.anchoredPosition = Vector2.LerpUnclamped(rectTrs.anchoredPosition, target, Game.RealDeltaTime() * speed);
+                rectTrs.anchoredPosition = Vector2.Lerp(rectTrs.anchoredPosition, target, Game.RealDeltaTime() * speed);
             }
             else
             {
@@ -87,13 +87,13 @@ public class ItemUICtl : MonoBehaviour {
                     lightState = !lightState;
                     lightTimer.Use();
                 }
-                light.color = Color.LerpUnclamped(light.color, light.color.SetAlpha(lightState ? 0 : 1), Game.RealDeltaTime() * speed);
-                rectTrs.localScale = Vector3.LerpUnclamped(rectTrs.localScale, Vector3.one * 1.2f, Game.RealDeltaTime() * speed);
+                light.color = Color.Lerp(light.color, light.color.SetAlpha(lightState ? 0 : 1), Game.RealDeltaTime() * speed);
+                rectTrs.localScale = Vector3.Lerp(rectTrs.localScale, Vector3.one * (type == Type.Wepon ? 1.2f : 1.1f), Game.RealDeltaTime() * speed);
             }
             else
             {
-                light.color = Color.LerpUnclamped(light.color, light.color.SetAlpha(0), Game.RealDeltaTime() * speed);
-                rectTrs.localScale = Vector3.LerpUnclamped(rectTrs.localScale, Vector3.one, Game.RealDeltaTime() * speed);
+                light.color = Color.Lerp(light.color, light.color.SetAlpha(0), Game.RealDeltaTime() * speed);
+                rectTrs.localScale = Vector3.Lerp(rectTrs.localScale, Vector3.one, Game.RealDeltaTime() * speed);
             }
         }
 
@@ -102,13 +102,13 @@ public class ItemUICtl : MonoBehaviour {
         {
             if (index == group.index)
             {
-                image.color = Color.LerpUnclamped(image.color, image.color.SetAlpha(1), Time.deltaTime * 4);
-                rectTrs.localScale = Vector3.LerpUnclamped(rectTrs.localScale, Vector3.one * 1.1f, Game.RealDeltaTime() * speed);
+                image.color = Color.Lerp(image.color, image.color.SetAlpha(1), Time.deltaTime * 4);
+                rectTrs.localScale = Vector3.Lerp(rectTrs.localScale, Vector3.one * 1.1f, Game.RealDeltaTime() * speed);
             }
             else
             {
-                image.color = Color.LerpUnclamped(image.color, image.color.SetAlpha(0.5f), Time.deltaTime * 4);
-                rectTrs.localScale = Vector3.LerpUnclamped(rectTrs.localScale, Vector3.one, Game.RealDeltaTime() * speed);
+                image.color = Color.Lerp(image.color, image.color.SetAlpha(0.5f), Time.deltaTime * 4);
+                rectTrs.localScale = Vector3.Lerp(rectTrs.localScale, Vector3.one, Game.RealDeltaTime() * speed);
             }
         }
 
@@ -121,16 +121,16 @@ public class ItemUICtl : MonoBehaviour {
             {
                 if (backPackCtl.viewEquipState)
                 {
-                    image.color = Color.LerpUnclamped(image.color, BackpackUICtl.color1, Time.deltaTime * 4);
+                    image.color = Color.Lerp(image.color, BackpackUICtl.color1, Time.deltaTime * 4);
                 }
                 else
                 {
-                    image.color = Color.LerpUnclamped(image.color, BackpackUICtl.color2, Time.deltaTime * 4);
+                    image.color = Color.Lerp(image.color, BackpackUICtl.color2, Time.deltaTime * 4);
                 }
             }
             else
             {
-                image.color = Color.LerpUnclamped(image.color, ColorHelp.RGBA(24, 24, 24, 255), Time.deltaTime * 4);
+                image.color = Color.Lerp(image.color, ColorHelp.RGBA(24, 24, 24, 255), Time.deltaTime * 4);
             }
         }
     }

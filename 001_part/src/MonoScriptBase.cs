@@ -46,6 +46,6 @@ public class MonoScriptBase : MonoBehaviour
             }
             dic.Add(focusString, foucsObj);
         }
-        return (T)dic[focusString];
+        return dic.TryGetValue(focusString, out object obj) ? (T)obj : default(T);
     }
 }

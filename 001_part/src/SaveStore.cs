@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -9,6 +10,11 @@ using System.Text.Json.Nodes;
 public class SaveStore
 {
     static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+
+    /// <summary>
+    /// 存储里可读的类型；文件里写着别的类型时不读
+    /// </summary>
+    static readonly Type[] types = { typeof(List<KeyConfigPanelCtl.KeyInfo>) };
 
     string path;
 
@@ -30,13 +36,15 @@ public class SaveStore
     }
 
     /// <summary>
-    /// key下的值，类型同存入时；没有时为null
+    /// key下的值，类型同存入时；没有时为null，类型不可读时抛出NotSupportedException
     /// </summary>
     public object Get(string key)
     {
         JsonNode entry = root[key];
         if (entry == null) return null;
-        return entry["value"].Deserialize(Type.GetType((string)entry["type"], true), options);
+        Type type = Type.GetType((string)entry["type"], true);
+        if (Array.IndexOf(types, type) < 0) throw new NotSupportedException(type.FullName);
+        return entry["value"].Deserialize(type, options);
     }
 
     /// <summary>

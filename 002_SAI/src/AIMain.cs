@@ -351,7 +351,7 @@ namespace S.AI
                                 fRate.y = GameHelp.Random(3, 6);
                                 if (chara != null && chara.lastF != null)
                                 {
-                                    GameHelp.Multiply(fRate, chara.lastF.f.normalized);
+                                    fRate = GameHelp.Multiply(fRate, chara.lastF.f.normalized);
                                 }
                                 fRate.y = Mathf.Abs(fRate.y);
                             }

@@ -354,7 +354,7 @@ namespace S.AI
                       chara.aniPlayer.AddEvent(new EventInfo(new GeneralEvent(_e =>
                       {
                           CharaCtl _chara = _e.GetParams<CharaCtl>(0);
-                          if (_chara != null && _chara.isLiving && _chara.ground)
+                          if (_chara != null && _chara.isLiving)
                           {
                               if (_chara.ground)
                               {

@@ -1929,7 +1929,7 @@ namespace S.AI
                             {
                                 var _deltda = _e.GetParams<Vector3>(0);
                                 var _inBaseState = _e.GetParams<bool>(1);
-                                base.chara.GetDirectionBias(true);
+                                _deltda = base.chara.GetDirectionBias(true);
                                 if (_deltda == Vector3.zero)
                                 {
                                     _deltda = Vector3.right * base.chara.faceRate;

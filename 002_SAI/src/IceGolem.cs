@@ -317,7 +317,7 @@ namespace S.AI
                                 {
                                     EffectCtl.Create(point, "ParSys/Strike", 0).OrderBind(target.order);
                                     float damageValue = chara.info.atk * 0.5f;
-                                    target.CreateDamageNumCtl(chara.shapeCollider.bounds.center, damageValue, 1, "");
+                                    target.CreateDamageNumCtl(point, damageValue, 1, "");
                                     target.info.hp -= damageValue;
 
                                     BuffCtl.Create(target, "Frozen", 1, 5);

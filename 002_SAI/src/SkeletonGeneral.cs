@@ -51,7 +51,7 @@ namespace S.AI
                     chara.info.shield = chara.info.maxShield;
                     if (aiControl && chara.summonlist.Count < 2)
                     {
-                        for (int i = 0; i < 3 - chara.summonlist.Count; i++)
+                        for (int i = chara.summonlist.Count; i < 3; i++)
                         {
                             Vector3 pos = GameHelp.CenteringOnPositionRayToPoint(Vector3.zero,GameHelp.Random(0, 360),3.0f);
                             CharaCtl c = chara.teamManagerCtl.CreateChara(chara.transform.position + pos, "SkeletonArcher",true);
@@ -125,7 +125,7 @@ namespace S.AI
                         ExecuteAction("冲散",true);
                         return;
                     }
-                    if (GameHelp.RanRate(0.5f + aiLevel * 0.05f) && chara.info.shield > 0 && chara.CheckAniName("Shield"))
+                    if (GameHelp.RanRate(0.5f + aiLevel * 0.05f) && chara.info.shield > 0)
                     {
                         chara.aniPlayer.AddEvent(new EventInfo(delegate (EventInfo e) { ExecuteAction("盾防",true); },"end"));
                         return;

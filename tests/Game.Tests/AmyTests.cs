@@ -152,7 +152,7 @@ public class AmyTests
         Assert.Equal("Atk6", general.aniPlayer.preAniName);
         Assert.Equal(CharaCtl.SpecialStatus.SuperArmor, general.specialStatus);
         Assert.Equal(general.info.maxShield, general.info.shield);
-        Assert.Equal(2, general.summonlist.Count(c => c.name == "SkeletonArcher"));
+        Assert.Equal(3, general.summonlist.Count(c => c.name == "SkeletonArcher"));
 
         //Amy rushes in: it raises its guard, and drops it when she turns away
         int i = 0;

@@ -50,6 +50,10 @@ public class KeyConfigTests
         Assert.Equal(KeyCode.F, GameManager.player1Ctl.GetKeyCode(KeyEnum.Right));
         Assert.Equal(KeyCode.J, GameManager.player1Ctl.GetKeyCode(KeyEnum.AttackA));
         Assert.Equal(KeyCode.RightArrow, GameManager.player2Ctl.GetKeyCode(KeyEnum.Right));
+
+        //存档里写着别的类型时不生成它
+        Game.PSM("Game").Set("Player1_KeyConfig", new System.Text.StringBuilder("F"));
+        Assert.Throws<System.NotSupportedException>(() => Game.PSM("Game").Get("Player1_KeyConfig"));
     }
 
     [Fact]
