@@ -1,4 +1,4 @@
-// The plain stand-in for the game's network side: no job opens a network game. Only what
+// The plain stand-in for the game's network side: nothing in the game opens a network game. Only what
 // MenuPanel.BackToTitle calls.
 
 /// <summary>
