@@ -28,8 +28,7 @@ public class KeyBtnCfgCtl : MonoBehaviour
 
     public static KeyBtnCfgCtl Create()
     {
-        KeyBtnCfgCtl keyBtnCfg = Game.Instantiate<KeyBtnCfgCtl>(Game.UIObj("KeyBtnCfg"));
-        return keyBtnCfg;
+        return Game.Instantiate<KeyBtnCfgCtl>(Game.UIObj("KeyBtnCfg"));
     }
 
     public static KeyBtnCfgCtl Create(KeyConfigPanelCtl.KeyInfo keyInfo)

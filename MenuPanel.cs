@@ -104,7 +104,7 @@ public class MenuPanel : PanelCtl
         type = Type.Ornament;
         foreach (CharaCtl.EquipInfo equipInfo in GameManager.myChara.ornamentList)
         {
-            ItemUICtl itemUICtl = ItemUICtl.Create(itemRoot, new ItemInfo(equipInfo.itemBase, 1), group);
+            ItemUICtl.Create(itemRoot, new ItemInfo(equipInfo.itemBase, 1), group);
         }
         if (group.itemList.Count > 0)
         {
@@ -122,7 +122,7 @@ public class MenuPanel : PanelCtl
         type = Type.Equip;
         foreach (CharaCtl.EquipInfo equipInfo in GameManager.myChara.equipList)
         {
-            ItemUICtl itemUICtl = ItemUICtl.Create(itemRoot, new ItemInfo(equipInfo.itemBase, 1), group);
+            ItemUICtl.Create(itemRoot, new ItemInfo(equipInfo.itemBase, 1), group);
         }
         if (group.itemList.Count > 0)
         {
@@ -138,7 +138,7 @@ public class MenuPanel : PanelCtl
         group.Clear();
         foreach(CharaCtl.EquipInfo equipInfo in GameManager.myChara.weponList)
         {
-            ItemUICtl itemUICtl = ItemUICtl.Create(itemRoot, new ItemInfo(equipInfo.itemBase, 1), group);
+            ItemUICtl.Create(itemRoot, new ItemInfo(equipInfo.itemBase, 1), group);
         }
         if (group.itemList.Count > 0)
         {
@@ -158,7 +158,7 @@ public class MenuPanel : PanelCtl
         type = Type.Item;
         foreach(ItemUICtl itemUI in GameManager.myChara.backpackCtl.itemList)
         {
-            ItemUICtl itemUICtl = ItemUICtl.Create(itemRoot, itemUI.itemInfo, group);
+            ItemUICtl.Create(itemRoot, itemUI.itemInfo, group);
         }
         if (group.itemList.Count > 0)
         {

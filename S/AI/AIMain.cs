@@ -710,9 +710,7 @@ namespace S.AI
                 Vector3 botDis = chara.transform.localPosition;
                 botDis.y = 0;
 
-                float angles = (GameHelp.GetWolrdAngle(ememyDis, botDis, "Y",true) + 90) % 180;
-
-                enemyAngle = angles;
+                enemyAngle = (GameHelp.GetWolrdAngle(ememyDis, botDis, "Y",true) + 90) % 180;
             }
             else
             {
