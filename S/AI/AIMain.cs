@@ -478,12 +478,12 @@ namespace S.AI
                 int listIndex = GameHelp.Random(0, temp.Count - 1);
 
                 ActionInfo item = temp[listIndex];
-                float aiLevelRate = item.weight / maxWeight;
+                float weightRate = item.weight / maxWeight;
 
                 float randomRate = GameHelp.Random(0, 1f - (aiLevel * 0.25f));
-                if (aiLevelRate >= randomRate)
+                if (weightRate >= randomRate)
                 {
-                    int index = actInfoList.FindIndex((list) => { return list.name == item.name; });
+                    int index = actInfoList.FindIndex((act) => { return act.name == item.name; });
                     if (DealAction(index))
                     {
                         return;

@@ -551,8 +551,8 @@ namespace S.AI
 
             if (atkCtl == null || !atkCtl.isLiving) return;//特殊情况，有时没有；这里我觉得不应该给null，不然所有控制都无法完成了
 
-            bool isHitBack = atkCtl.transform.position.x > chara.transform.position.x;
-            if ((isHitBack && chara.faceRate == 1) || (!isHitBack && chara.faceRate == -1))//如果被正面击中
+            bool hitFromRight = atkCtl.transform.position.x > chara.transform.position.x;
+            if ((hitFromRight && chara.faceRate == 1) || (!hitFromRight && chara.faceRate == -1))//如果被正面击中
             {
                 if (chara.CheckAniName("Shield"))
                 {

@@ -2210,8 +2210,8 @@ namespace S.AI
             {
                 return;
             }
-            bool sameDir = iChara.transform.position.x > base.chara.transform.position.x;
-            if ((sameDir && base.chara.faceRate == 1) || (!sameDir && base.chara.faceRate == -1))
+            bool hitFromRight = iChara.transform.position.x > base.chara.transform.position.x;
+            if ((hitFromRight && base.chara.faceRate == 1) || (!hitFromRight && base.chara.faceRate == -1))
             {
                 if (base.chara.CheckAniName("Shield") || (base.chara.CheckAniName("ShieldBreak") && !this.shieldWasHit))
                 {
@@ -2392,10 +2392,10 @@ namespace S.AI
 
             if (!base.aiControl && base.chara != null && !base.chara.hitState && base.chara.controler != null && !base.chara.interactiveState)
             {
-                bool isSelectTarget = false;
+                bool downHeld = false;
                 if (base.chara.controler.Key(KeyEnum.Down))
                 {
-                    isSelectTarget = true;
+                    downHeld = true;
                 }
                 else if (base.chara.controler.Key(KeyEnum.Jump))
                 {
@@ -2522,7 +2522,7 @@ namespace S.AI
                         }
                     }
                 }
-                else if (isSelectTarget)
+                else if (downHeld)
                 {
                     if (ExecuteAction("盾防", false, base.chara.CheckAniName("Shield") || !base.chara.actionCancel ? 0 : 10))
                     {

@@ -34,8 +34,8 @@ namespace S.AI
 
             if (chara.inControlState)
                 return;
-            bool faceRate = damageChara.transform.position.x > chara.transform.position.x;
-            if ((faceRate && chara.faceRate == 1) || ((!faceRate) && chara.faceRate == -1))
+            bool hitFromRight = damageChara.transform.position.x > chara.transform.position.x;
+            if ((hitFromRight && chara.faceRate == 1) || ((!hitFromRight) && chara.faceRate == -1))
             {
                 bool doIt = GameHelp.RanRate(defRate) || chara.CheckAniName("Block");
                 if (chara.CheckAniName("Idle") || chara.CheckAniName("Move") || chara.CheckAniName("Block"))
