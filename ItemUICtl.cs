@@ -29,10 +29,10 @@ public class ItemUICtl : MonoBehaviour {
         image = GetComponent<Image>();
         item = transform.Find("Item").GetComponent<Image>();
         shadow = transform.Find("Shadow").GetComponent<Image>();
-        Transform explo = transform.Find("Light");
-        if(explo != null)
+        Transform lightTrs = transform.Find("Light");
+        if(lightTrs != null)
         {
-            light = explo.GetComponent<Image>();
+            light = lightTrs.GetComponent<Image>();
         }
         rectTrs = GetComponent<RectTransform>();
     }

@@ -244,13 +244,13 @@ namespace S.AI
                              _chara.aniPlayer.speed = Mathf.Clamp(_chara.info.atkSpeed, 0.5f, 1.5f);
                              Game.PlaySound("Break", "wav", _chara.transform.position, 0.35f, 2f * base.chara.info.atkSpeed);
                              _chara.info.atkRate = 2f;
-                             CharaCtl.AtkBoxEventParamsInfo please = new CharaCtl.AtkBoxEventParamsInfo("ParSys/Strike");
-                             please.sleepTime = 0.35f;
-                             please.boxTime = 0.35f;
-                             please.hitAir = true;
-                             please.actionControlUnLock = false;
-                             please.hitSleepRateSelf = 0f;
-                             please.onAtkEnd = new EventInfo((_e) =>
+                             CharaCtl.AtkBoxEventParamsInfo pars = new CharaCtl.AtkBoxEventParamsInfo("ParSys/Strike");
+                             pars.sleepTime = 0.35f;
+                             pars.boxTime = 0.35f;
+                             pars.hitAir = true;
+                             pars.actionControlUnLock = false;
+                             pars.hitSleepRateSelf = 0f;
+                             pars.onAtkEnd = new EventInfo((_e) =>
                              {
                                  var __chara = _e.GetInvokeParams<CharaCtl>(1);
                                  F.RemoveAllF(__chara.transform);
@@ -258,7 +258,7 @@ namespace S.AI
                                  _v.y = 7;
                                  __chara.CreateNewF(_v, damp: 0.9f, bind: false);
                              });
-                             var _atkBoxEventCtl = _chara.AddAtkBoxEvent(_chara.transform.position, 2f, please);
+                             var _atkBoxEventCtl = _chara.AddAtkBoxEvent(_chara.transform.position, 2f, pars);
                              GameManager.SetObjParent(_atkBoxEventCtl.transform, false);
                              _atkBoxEventCtl.transform.position = _chara.transform.position;
                          }));
@@ -345,20 +345,20 @@ namespace S.AI
                              base.chara.aniPlayer.speed = Mathf.Clamp(base.chara.info.atkSpeed, 0.5f, 1.5f);
                              Game.PlaySound("Break", "wav", _chara.transform.position, 0.15f, 2f * base.chara.info.atkSpeed);
                              _chara.info.atkRate = 1f;
-                             CharaCtl.AtkBoxEventParamsInfo please = new CharaCtl.AtkBoxEventParamsInfo("ParSys/Strike");
-                             please.sleepTime = 0.15f;
-                             please.boxTime = 0.15f;
-                             please.hitAir = true;
-                             please.actionControlUnLock = false;
-                             please.hitSleepRateSelf = 0f;
-                             please.onAtkEnd = new EventInfo((_e) =>
+                             CharaCtl.AtkBoxEventParamsInfo pars = new CharaCtl.AtkBoxEventParamsInfo("ParSys/Strike");
+                             pars.sleepTime = 0.15f;
+                             pars.boxTime = 0.15f;
+                             pars.hitAir = true;
+                             pars.actionControlUnLock = false;
+                             pars.hitSleepRateSelf = 0f;
+                             pars.onAtkEnd = new EventInfo((_e) =>
                              {
                                  var __chara = _e.GetInvokeParams<CharaCtl>(1);
                                  F.RemoveAllF(__chara.transform);
                                  Vector3 _v = new Vector3(3 * base.chara.faceRate, 4, 0);
                                  __chara.CreateNewF(_v, damp: 0.9f, bind: false);
                              });
-                             var _atkBoxEventCtl = _chara.AddAtkBoxEvent(_chara.transform.position, 0.8f, please);
+                             var _atkBoxEventCtl = _chara.AddAtkBoxEvent(_chara.transform.position, 0.8f, pars);
                              GameManager.SetObjParent(_atkBoxEventCtl.transform, false);
                              _atkBoxEventCtl.transform.position = _chara.indicatorTrs.position;
                          }));

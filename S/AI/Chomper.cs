@@ -56,9 +56,9 @@ namespace S.AI
                     param.force = new Vector3(2, 0, 0);
                     param.forceRate = 0.8f;
 
-                    var obj = chara.AddArrowCtlEvent("Seed", chara.indicatorTrs.position, param, true);
+                    var seed = chara.AddArrowCtlEvent("Seed", chara.indicatorTrs.position, param, true);
 
-                    obj.onEndEvent = new EventInfo(new GeneralEvent((__e) => 
+                    seed.onEndEvent = new EventInfo(new GeneralEvent((__e) => 
                     {
                         EffectCtl.Create(__e.GetInvokeParams<Vector3>(0), "ParSys/SeedSpark");
                     }));
@@ -70,12 +70,12 @@ namespace S.AI
 
                         ins.onEndEvent.Invoke(position);
                         Destroy(ins.gameObject);
-                    }), "", new object[] { obj });
+                    }), "", new object[] { seed });
 
                     var delta = _e.GetParams<Vector3>(0);
 
                     chara.FacingPosition(chara.transform.position + delta);
-                    F.CreateF(obj.transform, delta * 3f * 0.5f + Vector3.up * 5f);
+                    F.CreateF(seed.transform, delta * 3f * 0.5f + Vector3.up * 5f);
                 }), "shoot", new object[] { enemyDelta }));
 
                 chara.aimMove.move = false;
@@ -102,9 +102,9 @@ namespace S.AI
                     param.force = new Vector3(2, 3, 0);
                     param.forceRate = 0.8f;
 
-                    var obj = chara.AddArrowCtlEvent("Seed2", chara.indicatorTrs.position, param, true);
+                    var seed = chara.AddArrowCtlEvent("Seed2", chara.indicatorTrs.position, param, true);
 
-                    obj.onEndEvent = new EventInfo(new GeneralEvent((__e) => 
+                    seed.onEndEvent = new EventInfo(new GeneralEvent((__e) => 
                     {
                         var pos = __e.GetInvokeParams<Vector3>(0);
 
@@ -127,12 +127,12 @@ namespace S.AI
 
                         ins.onEndEvent.Invoke(position);
                         Destroy(ins.gameObject);
-                    }), "", new object[] { obj });
+                    }), "", new object[] { seed });
 
                     var delta = _e.GetParams<Vector3>(0);
 
                     chara.FacingPosition(chara.transform.position + delta);
-                    F.CreateF(obj.transform, delta * 1.5f * 0.5f + Vector3.up * 10f);
+                    F.CreateF(seed.transform, delta * 1.5f * 0.5f + Vector3.up * 10f);
                 }), "shoot", new object[] { enemyDelta }));
 
                 chara.aimMove.move = false;

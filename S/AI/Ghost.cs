@@ -105,12 +105,12 @@ namespace S.AI
 							//防止敌人被杀导致空指向报错
 							if (enemy == null) { return; }
 							//获取箭实例
-							var aI = ___e.GetParams<ArrowCtl>(0);
+							var arrowIns = ___e.GetParams<ArrowCtl>(0);
 							var pos = ___e.GetParams<Vector3>(1);
 							//防止箭实例为空导致空指向报错
-							if (aI == null) { return; }
-							aI.NewAim(enemy.shapeCollider, 5f, 0.5f);
-							aI.SetLifeTime(3f);
+							if (arrowIns == null) { return; }
+							arrowIns.NewAim(enemy.shapeCollider, 5f, 0.5f);
+							arrowIns.SetLifeTime(3f);
 
 						},$"", arrow, endPos),true);
 					}, "atk"));

@@ -50,9 +50,9 @@ namespace S.AI
                     }, "", eff);
                     eff.colliderCtl.onCollisionSceneObjEvent = hitEvent;
                     info.onAtkEnd = hitEvent;
-                    Vector3 ru = _e.GetParams<Vector3>(0, true);
-                    chara.FacingPosition(chara.transform.position + ru);
-                    F.CreateF(eff.transform, ru * 5 * 0.5f + Vector3.up * 2, 1);
+                    Vector3 enemyDelta = _e.GetParams<Vector3>(0, true);
+                    chara.FacingPosition(chara.transform.position + enemyDelta);
+                    F.CreateF(eff.transform, enemyDelta * 5 * 0.5f + Vector3.up * 2, 1);
                 }, "shoot", localDelta));
                 chara.aimMove.move = false;
             })));
