@@ -982,12 +982,12 @@ public class CharaCtl : MonoBehaviour
     /// <summary>
     /// 打击停顿：time秒内受力、速度与动画停住，随绑定的动画换播而提前结束
     /// </summary>
-    public void FLock(AniPlayer aniPlayer, float time)
+    public void FLock(AniPlayer bindAni, float time)
     {
         fLockTimer = Mathf.Max(fLockTimer, time);
-        fLockAni = aniPlayer;
-        fLockPlayId = aniPlayer != null ? aniPlayer.playId : 0;
-        this.aniPlayer.Sleep(time);
+        fLockAni = bindAni;
+        fLockPlayId = bindAni != null ? bindAni.playId : 0;
+        aniPlayer.Sleep(time);
         rigidbody.velocity = Vector3.zero;
     }
 

@@ -111,8 +111,8 @@ public static class GameHelp
     /// <summary>
     /// 移除全部力
     /// </summary>
-    public static void RemoveAllF(this Transform transform, bool removeBind)
+    public static void RemoveAllF(this Transform transform, bool stopVelocity)
     {
-        F.RemoveAllF(transform, removeBind);
+        F.RemoveAllF(transform, stopVelocity);
     }
 }
